@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Resources;
 using System.ComponentModel;
 using System.Windows.Forms;
-using DotNetMagic.Controls;
+using CommonInterfaces;
 using GUIFuncLib;
 using System.Net.NetworkInformation;
 
@@ -47,7 +47,7 @@ namespace CyreZo
             // Hooked after InitializeComponent so the handler attaches to the built form; the
             // handler blocks every close request.
             this.Closing += new CancelEventHandler(FrmDevices_Closing);
-            LanguageHandler handler = LanguageHandler.Instance;
+            LanguageHandler.LanguageHandler handler = LanguageHandler.LanguageHandler.Instance;
             //For Company Name
             this.Text = GUIContext.companyName + handler.getString(CfgAstt.CfgAsttTitle);
             this.btnBack.Text = handler.getString(Common.Back);
@@ -328,7 +328,7 @@ namespace CyreZo
 
                 // The first entry has an empty value; btnNext_Click treats an empty value as no
                 // card chosen.
-                ListItem itm = new ListItem(LanguageHandler.Instance.getString(CfgAstt.SelPCCard), "", 0);
+                ListItem itm = new ListItem(LanguageHandler.LanguageHandler.Instance.getString(CfgAstt.SelPCCard), "", 0);
                 cmbGPRSDevice.Items.Add(itm);
                 DriverHandler.Instance.GetSupportedGPRSDevice(GUIContext.ApplicationPath,cmbGPRSDevice, objInstalledDevice, GUIContext.SupportDriver,objSelectDriver);                
                 // Selecting index 0 after filling means the empty entry is preselected, so Next

@@ -1,10 +1,9 @@
 using System;
-using EncDecHandler;
 using System.Windows.Forms;
 using System.Collections;
 using System.Drawing;
 using GUIFuncLib;
-using ZMCfgHandler;
+using ZMCfgLib;
 using System.Resources;
 using System.Xml;
 
@@ -56,7 +55,7 @@ namespace CyreZo
 				}
 			}
 			
-			lngHandler=LanguageHandler.Instance;
+			lngHandler=LanguageHandler.LanguageHandler.Instance;
 			this.Text=GUIContext.companyName+lngHandler.getString(CyreZo.CfgAstt.CfgAsttTitle);
 			
 

@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Timers;
 using System.ComponentModel;
 using System.Windows.Forms;
-using ZMCfgHandler;
+using ZMCfgLib;
 using GUIFuncLib;
 using System.Resources;
 
@@ -30,7 +30,7 @@ namespace CyreZo
 			// Each constructor subscribes to the shared handler's event, and nothing shown
 			// unsubscribes it.
 			DriverHandler.Instance.MessageOccurred+=new MessageDelegate (Instance_MessageOccurred);
-			lngHandler=LanguageHandler.Instance;
+			lngHandler=LanguageHandler.LanguageHandler.Instance;
 			this.lblMsg.Text=lngHandler.getString(CyreZo.CfgAstt.UnInstService);
 		} 
 
@@ -38,7 +38,7 @@ namespace CyreZo
 		{
 			InitializeComponent();
 			DriverHandler.Instance.MessageOccurred+=new MessageDelegate (Instance_MessageOccurred);
-			lngHandler=LanguageHandler.Instance;
+			lngHandler=LanguageHandler.LanguageHandler.Instance;
 			this.lblMsg.Text=lngHandler.getString(CyreZo.CfgAstt.UnInstDrv);
 			deviceId=devId;
 			singleUninstall=true;
@@ -51,7 +51,7 @@ namespace CyreZo
 		{
 			InitializeComponent();
 			DriverHandler.Instance.MessageOccurred+=new MessageDelegate (Instance_MessageOccurred);
-			lngHandler=LanguageHandler.Instance;
+			lngHandler=LanguageHandler.LanguageHandler.Instance;
 			this.lblMsg.Text=lngHandler.getString(CyreZo.CfgAstt.ExtDrvCab);
 			deviceId=devId;
 			singleInstall=true;

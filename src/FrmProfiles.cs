@@ -3,7 +3,9 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.IO;
-using ZMConfigLib;
+using ZMCfgLib;
+using GUIFuncLib;
+using CommonInterfaces;
 
 namespace CyreZo
 {
@@ -46,7 +48,7 @@ namespace CyreZo
 
             // These strings replace the texts set by InitializeComponent, so they decide what is
             // finally shown.
-            LanguageHandler activeLang = LanguageHandler.Instance;
+            LanguageHandler.LanguageHandler activeLang = LanguageHandler.LanguageHandler.Instance;
             this.Text = GUIContext.companyName + activeLang.getString(CfgAstt.CfgAsttTitle);
             btnBack.Text = activeLang.getString(Common.Back);
             btnCancel.Text = activeLang.getString(Common.Cancel);
@@ -326,7 +328,7 @@ namespace CyreZo
 			{
 				ListItem item;
 				//Adding "Manually"
-				item = new ListItem(LanguageHandler.Instance.getString(CfgAstt.CfgManually), "", 0);
+				item = new ListItem(LanguageHandler.LanguageHandler.Instance.getString(CfgAstt.CfgManually), "", 0);
 				cmbGSM.Items.Add(item);
 
 				int index=0;
@@ -356,7 +358,7 @@ namespace CyreZo
 		{
 			try
 			{
-                LanguageHandler local = LanguageHandler.Instance;
+                LanguageHandler.LanguageHandler local = LanguageHandler.LanguageHandler.Instance;
 				ListItem item;
 				//Adding "Manually"
 				item = new ListItem(local.getString(CfgAstt.CfgManually), "", 0);
@@ -384,7 +386,7 @@ namespace CyreZo
 		{
 			try
 			{
-                LanguageHandler local = LanguageHandler.Instance;
+                LanguageHandler.LanguageHandler local = LanguageHandler.LanguageHandler.Instance;
                 ListItem item;
 				//Adding "Manually"
 				item = new ListItem(local.getString(CfgAstt.CfgManually), "", 0);
@@ -412,7 +414,7 @@ namespace CyreZo
 		{
 			try
 			{
-                LanguageHandler local = LanguageHandler.Instance;
+                LanguageHandler.LanguageHandler local = LanguageHandler.LanguageHandler.Instance;
                 ListItem item;
 				//Adding "Manually"
 				item = new ListItem(local.getString(CfgAstt.CfgManually), "", 0);
@@ -458,9 +460,9 @@ namespace CyreZo
 			btnNext.Enabled = false;
 
 			UpdateProfiles();
-			// The dial-account page is shown before this one is hidden, so one wizard page stays
+			// The standard-apps page is shown before this one is hidden, so one wizard page stays
 			// visible throughout the switch.
-			GUIContext.ShowForm("FrmDialAcnt");
+			GUIContext.ShowForm("FrmStdApps");
 
 			btnNext.Enabled = true;
 			GUIContext.HideForm("FrmProfiles");

@@ -7,13 +7,12 @@ using System.Data;
 using System.Text.RegularExpressions;
 using Microsoft.Win32;
 
-using KeysLib;
 using GUIFuncLib;
 using CommonInterfaces;
 using LanguageHandler;
 
-using CfgAstt = GUIFuncLib.LngStrings_CfgAsstt;
-using Common = GUIFuncLib.LngStrings_Common;
+using CfgAstt = CyreZo.CfgAstt;
+using Common = CommonInterfaces.Common;
 
 using ZMCfgLib;
 
@@ -36,34 +35,34 @@ namespace CyreZo
 
             // These strings replace the ActiveLang texts set in InitializeComponent, so the two
             // must run in this order.
-            this.Text = GUIContext.companyName + lngHandler.getString((int)CfgAstt.CfgAsttTitle);
-            btnBack.Text = lngHandler.getString((int)Common.Back);
-            btnCancel.Text = lngHandler.getString((int)Common.Cancel);
-            btnHelp.Text = lngHandler.getString((int)Common.Help);
-            btnFinish.Text = lngHandler.getString((int)Common.Next);
-            lblCaption1.Text = lngHandler.getString((int)CfgAstt.CfgApps1);
-            lblCaption2.Text = lngHandler.getString((int)CfgAstt.CfgApps2);        
+            this.Text = GUIContext.companyName + lngHandler.getString(CfgAstt.CfgAsttTitle);
+            btnBack.Text = lngHandler.getString(Common.Back);
+            btnCancel.Text = lngHandler.getString(Common.Cancel);
+            btnHelp.Text = lngHandler.getString(Common.Help);
+            btnFinish.Text = lngHandler.getString(Common.Next);
+            lblCaption1.Text = lngHandler.getString(CfgAstt.CfgApps1);
+            lblCaption2.Text = lngHandler.getString(CfgAstt.CfgApps2);        
 
-            tabpgEmail.Title = lngHandler.getString((int)Common.Email);
-            tabpgMessaging.Title = lngHandler.getString((int)Common.Messaging);
-            tabpgWeb.Title = lngHandler.getString((int)Common.Web);
+            tabpgEmail.Title = lngHandler.getString(Common.Email);
+            tabpgMessaging.Title = lngHandler.getString(Common.Messaging);
+            tabpgWeb.Title = lngHandler.getString(Common.Web);
 
-            radbtnEmailDefault.Text = lngHandler.getString((int)CfgAstt.UseDefEmail);
-            radbtnEmailExt.Text = lngHandler.getString((int)CfgAstt.UseOtherEmail);
-            lblEmailExt.Text = lngHandler.getString((int)CfgAstt.BrowseEmail);
-            radbtnEmailWeb.Text = lngHandler.getString((int)CfgAstt.WebEmail);
-            lblEmailWeb.Text = lngHandler.getString((int)CfgAstt.EmailURL);
-            btnBrowseEmailExt.Text = lngHandler.getString((int)Common.Browse);
+            radbtnEmailDefault.Text = lngHandler.getString(CfgAstt.UseDefEmail);
+            radbtnEmailExt.Text = lngHandler.getString(CfgAstt.UseOtherEmail);
+            lblEmailExt.Text = lngHandler.getString(CfgAstt.BrowseEmail);
+            radbtnEmailWeb.Text = lngHandler.getString(CfgAstt.WebEmail);
+            lblEmailWeb.Text = lngHandler.getString(CfgAstt.EmailURL);
+            btnBrowseEmailExt.Text = lngHandler.getString(Common.Browse);
 
-            radbtnMsgDefault.Text = lngHandler.getString((int)CfgAstt.UseDefMsg);
-            radbtnMsgExt.Text = lngHandler.getString((int)CfgAstt.UseOtherMsg);
-            lblMsgExt.Text = lngHandler.getString((int)CfgAstt.BrowseMsg);
-            btnMsgExt.Text = lngHandler.getString((int)Common.Browse);
+            radbtnMsgDefault.Text = lngHandler.getString(CfgAstt.UseDefMsg);
+            radbtnMsgExt.Text = lngHandler.getString(CfgAstt.UseOtherMsg);
+            lblMsgExt.Text = lngHandler.getString(CfgAstt.BrowseMsg);
+            btnMsgExt.Text = lngHandler.getString(Common.Browse);
 
-            radbtnWebDefault.Text = lngHandler.getString((int)CfgAstt.UseDefWeb);
-            radbtnWebExt.Text = lngHandler.getString((int)CfgAstt.UseOtherWeb);
-            lblWebExt.Text = lngHandler.getString((int)CfgAstt.BrowseWeb);
-            btnWebExt.Text = lngHandler.getString((int)Common.Browse);
+            radbtnWebDefault.Text = lngHandler.getString(CfgAstt.UseDefWeb);
+            radbtnWebExt.Text = lngHandler.getString(CfgAstt.UseOtherWeb);
+            lblWebExt.Text = lngHandler.getString(CfgAstt.BrowseWeb);
+            btnWebExt.Text = lngHandler.getString(Common.Browse);
         		
         }
         /// <summary>
@@ -167,6 +166,7 @@ namespace CyreZo
             // pnlTop
             // 
             this.pnlTop.BorderColor = System.Drawing.SystemColors.Control;
+            this.pnlTop.Controls.Add(this.flexPnlTop);
             this.pnlTop.Dock = System.Windows.Forms.DockStyle.Top;
             this.pnlTop.DockPadding.All = 1;
             this.pnlTop.DrawImage = null;
@@ -198,7 +198,7 @@ namespace CyreZo
             this.lblCaption2.Name = "lblCaption2";
             this.lblCaption2.Size = new System.Drawing.Size(219, 32);
             this.lblCaption2.TabIndex = 27;
-            this.lblCaption2.Text = GUIFuncLib.ActiveLang.getString(GUIFuncLib.LngStrings_Common.Label_CfgApps2);
+            this.lblCaption2.Text = GUIFuncLib.ActiveLang.getString(Common.Label_CfgApps2);
             // 
             // lblCaption1
             // 
@@ -207,7 +207,7 @@ namespace CyreZo
             this.lblCaption1.Name = "lblCaption1";
             this.lblCaption1.Size = new System.Drawing.Size(203, 16);
             this.lblCaption1.TabIndex = 26;
-            this.lblCaption1.Text = GUIFuncLib.ActiveLang.getString(GUIFuncLib.LngStrings_Common.Label_CfgApps1);
+            this.lblCaption1.Text = GUIFuncLib.ActiveLang.getString(Common.Label_CfgApps1);
             // 
             // pctbxTop
             // 
@@ -274,7 +274,7 @@ namespace CyreZo
             this.lblEmailWeb.Name = "lblEmailWeb";
             this.lblEmailWeb.Size = new System.Drawing.Size(80, 24);
             this.lblEmailWeb.TabIndex = 21;
-            this.lblEmailWeb.Text = GUIFuncLib.ActiveLang.getString(GUIFuncLib.LngStrings_Common.Label_EmailURL);
+            this.lblEmailWeb.Text = GUIFuncLib.ActiveLang.getString(Common.Label_EmailURL);
             // 
             // radbtnEmailWeb
             // 
@@ -282,7 +282,7 @@ namespace CyreZo
             this.radbtnEmailWeb.Name = "radbtnEmailWeb";
             this.radbtnEmailWeb.Size = new System.Drawing.Size(336, 24);
             this.radbtnEmailWeb.TabIndex = 20;
-            this.radbtnEmailWeb.Text = GUIFuncLib.ActiveLang.getString(GUIFuncLib.LngStrings_Common.Label_WebEmail);
+            this.radbtnEmailWeb.Text = GUIFuncLib.ActiveLang.getString(Common.Label_WebEmail);
             this.radbtnEmailWeb.CheckedChanged += new System.EventHandler(this.radbtnEmailWeb_CheckedChanged);
             // 
             // btnBrowseEmailExt
@@ -293,7 +293,7 @@ namespace CyreZo
             this.btnBrowseEmailExt.Name = "btnBrowseEmailExt";
             this.btnBrowseEmailExt.Size = new System.Drawing.Size(72, 24);
             this.btnBrowseEmailExt.TabIndex = 19;
-            this.btnBrowseEmailExt.Text = GUIFuncLib.ActiveLang.getString(GUIFuncLib.LngStrings_Common.Browse) + "...";
+            this.btnBrowseEmailExt.Text = GUIFuncLib.ActiveLang.getString(Common.Browse) + "...";
             this.btnBrowseEmailExt.Click += new System.EventHandler(this.btnBrowseEmailExt_Click);
             // 
             // lblEmailExt
@@ -302,7 +302,7 @@ namespace CyreZo
             this.lblEmailExt.Name = "lblEmailExt";
             this.lblEmailExt.Size = new System.Drawing.Size(256, 24);
             this.lblEmailExt.TabIndex = 2;
-            this.lblEmailExt.Text = GUIFuncLib.ActiveLang.getString(GUIFuncLib.LngStrings_Common.Label_BrowseWeb);
+            this.lblEmailExt.Text = GUIFuncLib.ActiveLang.getString(Common.Label_BrowseWeb);
             // 
             // radbtnEmailExt
             // 
@@ -310,7 +310,7 @@ namespace CyreZo
             this.radbtnEmailExt.Name = "radbtnEmailExt";
             this.radbtnEmailExt.Size = new System.Drawing.Size(336, 24);
             this.radbtnEmailExt.TabIndex = 1;
-            this.radbtnEmailExt.Text = GUIFuncLib.ActiveLang.getString(GUIFuncLib.LngStrings_Common.Label_UseOtherEmail);
+            this.radbtnEmailExt.Text = GUIFuncLib.ActiveLang.getString(Common.Label_UseOtherEmail);
             this.radbtnEmailExt.CheckedChanged += new System.EventHandler(this.radbtnEmailExt_CheckedChanged);
             // 
             // radbtnEmailDefault
@@ -321,7 +321,7 @@ namespace CyreZo
             this.radbtnEmailDefault.Size = new System.Drawing.Size(336, 24);
             this.radbtnEmailDefault.TabIndex = 0;
             this.radbtnEmailDefault.TabStop = true;
-            this.radbtnEmailDefault.Text = GUIFuncLib.ActiveLang.getString(GUIFuncLib.LngStrings_Common.Label_UseDefEmail);
+            this.radbtnEmailDefault.Text = GUIFuncLib.ActiveLang.getString(Common.Label_UseDefEmail);
             this.radbtnEmailDefault.CheckedChanged += new System.EventHandler(this.radbtnEmailDefault_CheckedChanged);
             // 
             // tabpgMessaging
@@ -353,7 +353,7 @@ namespace CyreZo
             this.btnMsgExt.Name = "btnMsgExt";
             this.btnMsgExt.Size = new System.Drawing.Size(72, 24);
             this.btnMsgExt.TabIndex = 26;
-            this.btnMsgExt.Text = GUIFuncLib.ActiveLang.getString(GUIFuncLib.LngStrings_Common.Browse) + "...";
+            this.btnMsgExt.Text = GUIFuncLib.ActiveLang.getString(Common.Browse) + "...";
             this.btnMsgExt.Click += new System.EventHandler(this.btnMsgExt_Click);
             // 
             // lblMsgExt
@@ -362,7 +362,7 @@ namespace CyreZo
             this.lblMsgExt.Name = "lblMsgExt";
             this.lblMsgExt.Size = new System.Drawing.Size(256, 24);
             this.lblMsgExt.TabIndex = 25;
-            this.lblMsgExt.Text = GUIFuncLib.ActiveLang.getString(GUIFuncLib.LngStrings_Common.Label_BrowseWeb);
+            this.lblMsgExt.Text = GUIFuncLib.ActiveLang.getString(Common.Label_BrowseWeb);
             // 
             // radbtnMsgExt
             // 
@@ -370,7 +370,7 @@ namespace CyreZo
             this.radbtnMsgExt.Name = "radbtnMsgExt";
             this.radbtnMsgExt.Size = new System.Drawing.Size(336, 24);
             this.radbtnMsgExt.TabIndex = 24;
-            this.radbtnMsgExt.Text = GUIFuncLib.ActiveLang.getString(GUIFuncLib.LngStrings_Common.Label_UseOtherMsg);
+            this.radbtnMsgExt.Text = GUIFuncLib.ActiveLang.getString(Common.Label_UseOtherMsg);
             this.radbtnMsgExt.CheckedChanged += new System.EventHandler(this.radbtnMsgExt_CheckedChanged);
             // 
             // radbtnMsgDefault
@@ -381,7 +381,7 @@ namespace CyreZo
             this.radbtnMsgDefault.Size = new System.Drawing.Size(336, 24);
             this.radbtnMsgDefault.TabIndex = 23;
             this.radbtnMsgDefault.TabStop = true;
-            this.radbtnMsgDefault.Text = GUIFuncLib.ActiveLang.getString(GUIFuncLib.LngStrings_Common.Label_UseDefMsg);
+            this.radbtnMsgDefault.Text = GUIFuncLib.ActiveLang.getString(Common.Label_UseDefMsg);
             this.radbtnMsgDefault.CheckedChanged += new System.EventHandler(this.radbtnMsgDefault_CheckedChanged);
             // 
             // tabpgWeb
@@ -413,7 +413,7 @@ namespace CyreZo
             this.btnWebExt.Name = "btnWebExt";
             this.btnWebExt.Size = new System.Drawing.Size(72, 24);
             this.btnWebExt.TabIndex = 26;
-            this.btnWebExt.Text = GUIFuncLib.ActiveLang.getString(GUIFuncLib.LngStrings_Common.Browse) + "...";
+            this.btnWebExt.Text = GUIFuncLib.ActiveLang.getString(Common.Browse) + "...";
             this.btnWebExt.Click += new System.EventHandler(this.btnWebExt_Click);
             // 
             // lblWebExt
@@ -422,7 +422,7 @@ namespace CyreZo
             this.lblWebExt.Name = "lblWebExt";
             this.lblWebExt.Size = new System.Drawing.Size(256, 24);
             this.lblWebExt.TabIndex = 25;
-            this.lblWebExt.Text = GUIFuncLib.ActiveLang.getString(GUIFuncLib.LngStrings_Common.Label_BrowseWeb);
+            this.lblWebExt.Text = GUIFuncLib.ActiveLang.getString(Common.Label_BrowseWeb);
             // 
             // radbtnWebExt
             // 
@@ -430,7 +430,7 @@ namespace CyreZo
             this.radbtnWebExt.Name = "radbtnWebExt";
             this.radbtnWebExt.Size = new System.Drawing.Size(336, 24);
             this.radbtnWebExt.TabIndex = 24;
-            this.radbtnWebExt.Text = GUIFuncLib.ActiveLang.getString(GUIFuncLib.LngStrings_Common.Label_UseOtherWeb);
+            this.radbtnWebExt.Text = GUIFuncLib.ActiveLang.getString(Common.Label_UseOtherWeb);
             this.radbtnWebExt.CheckedChanged += new System.EventHandler(this.radbtnWebExt_CheckedChanged);
             // 
             // radbtnWebDefault
@@ -441,7 +441,7 @@ namespace CyreZo
             this.radbtnWebDefault.Size = new System.Drawing.Size(336, 24);
             this.radbtnWebDefault.TabIndex = 23;
             this.radbtnWebDefault.TabStop = true;
-            this.radbtnWebDefault.Text = GUIFuncLib.ActiveLang.getString(GUIFuncLib.LngStrings_Common.Label_UseDefWeb);
+            this.radbtnWebDefault.Text = GUIFuncLib.ActiveLang.getString(Common.Label_UseDefWeb);
             this.radbtnWebDefault.CheckedChanged += new System.EventHandler(this.radbtnWebDefault_CheckedChanged);
             // 
             // pnlBottom
@@ -465,7 +465,7 @@ namespace CyreZo
             this.btnHelp.Name = "btnHelp";
             this.btnHelp.Size = new System.Drawing.Size(72, 24);
             this.btnHelp.TabIndex = 19;
-            this.btnHelp.Text = GUIFuncLib.ActiveLang.getString(GUIFuncLib.LngStrings_Common.Help);
+            this.btnHelp.Text = GUIFuncLib.ActiveLang.getString(Common.Help);
             this.btnHelp.Click += new System.EventHandler(this.btnHelp_Click);
             // 
             // btnBack
@@ -475,7 +475,7 @@ namespace CyreZo
             this.btnBack.Name = "btnBack";
             this.btnBack.Size = new System.Drawing.Size(72, 24);
             this.btnBack.TabIndex = 18;
-            this.btnBack.Text = GUIFuncLib.ActiveLang.getString(GUIFuncLib.LngStrings_Common.Back);
+            this.btnBack.Text = GUIFuncLib.ActiveLang.getString(Common.Back);
             this.btnBack.Click += new System.EventHandler(this.btnBack_Click);
             // 
             // btnCancel
@@ -485,7 +485,7 @@ namespace CyreZo
             this.btnCancel.Name = "btnCancel";
             this.btnCancel.Size = new System.Drawing.Size(72, 24);
             this.btnCancel.TabIndex = 17;
-            this.btnCancel.Text = GUIFuncLib.ActiveLang.getString(GUIFuncLib.LngStrings_Common.Cancel);
+            this.btnCancel.Text = GUIFuncLib.ActiveLang.getString(Common.Cancel);
             this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
             // 
             // btnFinish
@@ -495,7 +495,7 @@ namespace CyreZo
             this.btnFinish.Name = "btnFinish";
             this.btnFinish.Size = new System.Drawing.Size(72, 24);
             this.btnFinish.TabIndex = 16;
-            this.btnFinish.Text = GUIFuncLib.ActiveLang.getString(GUIFuncLib.LngStrings_Common.Next);
+            this.btnFinish.Text = GUIFuncLib.ActiveLang.getString(Common.Next);
             this.btnFinish.Click += new System.EventHandler(this.btnFinish_Click);
             // 
             // dlgOpenFile
@@ -516,7 +516,7 @@ namespace CyreZo
             this.MaximizeBox = false;
             this.Name = "FrmStdApps";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-            this.Text = GUIFuncLib.ActiveLang.getString(GUIFuncLib.LngStrings_Common.FormTitle_CyreZoConfigurationAssistant);
+            this.Text = GUIFuncLib.ActiveLang.getString(Common.FormTitle_CyreZoConfigurationAssistant);
             this.flexPnlTop.ResumeLayout(false);
             this.tabctrlApps.ResumeLayout(false);
             this.tabpgEmail.ResumeLayout(false);
@@ -544,7 +544,7 @@ namespace CyreZo
                 {
                     tabctrlApps.SelectedTab = tabpgEmail;
                     txtEmailURL.Focus();
-                    MessageBox.Show(lngHandler.getString((int)CfgAstt.PlzURLWeb), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(lngHandler.getString(CfgAstt.PlzURLWeb), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return false;
                 }
                 // Checked only after the empty test above, so an empty or all-blank address gets
@@ -553,7 +553,7 @@ namespace CyreZo
                 {
                     tabctrlApps.SelectedTab = tabpgEmail;
                     txtEmailURL.Focus();
-                    MessageBox.Show(lngHandler.getString((int)CfgAstt.PlzValidUrlWeb), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(lngHandler.getString(CfgAstt.PlzValidUrlWeb), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return false;
                 }
                 // The Tag of each Ext label stays null until the user picks a file with OK in the
@@ -562,21 +562,21 @@ namespace CyreZo
                 {
                     tabctrlApps.SelectedTab = tabpgEmail;
                     btnBrowseEmailExt.Focus();
-                    MessageBox.Show(lngHandler.getString((int)CfgAstt.PlzExtEmail), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(lngHandler.getString(CfgAstt.PlzExtEmail), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return false;
                 }
                 if (radbtnMsgExt.Checked && lblMsgExt.Tag == null)
                 {
                     tabctrlApps.SelectedTab = tabpgMessaging;
                     btnMsgExt.Focus();
-                    MessageBox.Show(lngHandler.getString((int)CfgAstt.PlzExtMsg), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(lngHandler.getString(CfgAstt.PlzExtMsg), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return false;
                 }
                 if (radbtnWebExt.Checked && lblWebExt.Tag == null)
                 {
                     tabctrlApps.SelectedTab = tabpgWeb;
                     btnWebExt.Focus();
-                    MessageBox.Show(lngHandler.getString((int)CfgAstt.PlzExtWebClient), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(lngHandler.getString(CfgAstt.PlzExtWebClient), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return false;
                 }
                 // Validation is complete here; from this point on a false result comes only from
@@ -710,8 +710,8 @@ namespace CyreZo
         private void btnBack_Click(object sender, System.EventArgs e)
         {
             // The previous step is shown before this one is hidden.
-            GUIFuncLib.GUIContext.ShowForm("FrmProfiles");
-            GUIFuncLib.GUIContext.HideForm("FrmStdApps");
+            GUIContext.ShowForm("FrmProfiles");
+            GUIContext.HideForm("FrmStdApps");
         }
 
         private void btnFinish_Click(object sender, System.EventArgs e)

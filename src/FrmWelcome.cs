@@ -4,6 +4,7 @@ using Microsoft.Win32;
 using System.Windows.Forms;
 using System.ComponentModel;
 using ZMCfgLib;
+using CommonInterfaces;
 
 namespace CyreZo
 {
@@ -35,7 +36,7 @@ namespace CyreZo
 
             // The localized strings set below replace the texts InitializeComponent assigned, so
             // the constructor's values are the ones shown.
-            LanguageHandler  currentInstance    = LanguageHandler.Instance;
+            LanguageHandler.LanguageHandler  currentInstance    = LanguageHandler.LanguageHandler.Instance;
 
             GUIContext.companyName = currentInstance.getString(Common.MobilityClient);
 			// The title prefixes companyName, and the top caption below reuses this title, so this

@@ -13,11 +13,7 @@ using Microsoft.Win32;
 
 using ZMCfgLib;
 using ZMUtilities;
-using KeysLib;
 using GUIFuncLib;
-using BugsHandler;
-using LanguageHandler;
-using EncDecHandler;
 
 namespace CyreZo
 {
@@ -34,7 +30,7 @@ namespace CyreZo
 
         private ProfileCollection[] collectionOfProfiles = null;
 
-        private EncDecHandler.EncDecHandler objEncDecHandler = null;
+        private InstallerEncDecHandler objEncDecHandler = null;
 
         internal static DialUpDetail srctDialUp;
         private static Hashtable forms;
@@ -301,8 +297,8 @@ namespace CyreZo
                 Logger.Instance.ConfigLogger.Close();
                 // This pause comes before the Drivers/temp folder is deleted recursively.
                 Thread.Sleep(3000);
-                if (Directory.Exists(Path.Combine(ApplicationPath, "Drivers/temp")))
-                    Directory.Delete(Path.Combine(ApplicationPath, "Drivers/temp"), true);
+                if (Directory.Exists(Path.Combine(ApplicationPath, "Drivers/Temp")))
+                    Directory.Delete(Path.Combine(ApplicationPath, "Drivers/Temp"), true);
             }
             catch (Exception)
             {
@@ -322,7 +318,7 @@ namespace CyreZo
         {
             // The prompt text and the caption are built from companyName, which stays null unless
             // set elsewhere.
-            DialogResult drResult = MessageBox.Show(LanguageHandler.LanguageHandler.Instance.getString(LanguageHandler.CfgAstt.CancelConfig) + GUIContext.companyName + "?", GUIContext.companyName + LanguageHandler.LanguageHandler.Instance.getString(LanguageHandler.CfgAstt.CfgAsttTitle), MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+            DialogResult drResult = MessageBox.Show(LanguageHandler.LanguageHandler.Instance.getString(CfgAstt.CancelConfig) + GUIContext.companyName + "?", GUIContext.companyName + LanguageHandler.LanguageHandler.Instance.getString(CfgAstt.CfgAsttTitle), MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 
             if (drResult == DialogResult.Yes)
             {
@@ -491,16 +487,16 @@ namespace CyreZo
         }
 
         /// <summary>
-        /// The type is chosen from the last path segment including its backslash. For example,
-        /// "...\Profiles\Predefined\GPRS" gives "\GPRS", which maps to Gen25NetworkProfile. Unknown
-        /// names, and any name not written in upper case, fall back to the base Profile type.
+        /// The type is chosen from the last path segment, after a backslash or a slash, prefixed
+        /// with a backslash. For example, "...\Profiles\Predefined\GPRS" or ".../Predefined/GPRS"
+        /// gives "\GPRS", which maps to Gen25NetworkProfile. Unknown names, and any name not
+        /// written in upper case, fall back to the base Profile type.
         /// </summary>
         private Type profileType(string fileEntry)
         {
             Type tyProfileType = typeof(ZMCfgLib.Profile);
-            // A path with no backslash makes LastIndexOf return -1. Substring then throws here,
-            // outside the try, so the exception reaches the caller.
-            string strConnectionType = fileEntry.Substring(fileEntry.LastIndexOf(@"\"), fileEntry.Length - fileEntry.LastIndexOf(@"\"));
+            // A path with no separator is taken whole as the segment.
+            string strConnectionType = @"\" + fileEntry.Substring(fileEntry.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
 
             try
             {
@@ -555,7 +551,7 @@ namespace CyreZo
             {
                 if (objEncDecHandler == null)
                 {
-                    objEncDecHandler = EncDecHandler.EncDecHandler.Instance;
+                    objEncDecHandler = InstallerEncDecHandler.Instance;
                     objEncDecHandler.InitializeHandler();
                 }
                 if (!objEncDecHandler.IsOpen)
@@ -609,7 +605,7 @@ namespace CyreZo
 
             try
             {
-                objEncDecHandler = EncDecHandler.EncDecHandler.Instance;
+                objEncDecHandler = InstallerEncDecHandler.Instance;
 
                 if (!objEncDecHandler.IsOpen)
                     objEncDecHandler.Open(applicationPath, true);
@@ -854,13 +850,13 @@ namespace CyreZo
                 bExists = ZeroConfigSettings.setWLANSetting();
                 BugsHandler.Instance.Log(LogInfoLevel.VERBOSE, "ZeroConfigSettings.SetWLANSettings()", GetType().Namespace);
                 if (!bExists)
-                    drCard = MessageBox.Show("WLAN card is not present. Are you sure youn want to continue", LanguageHandler.CfgAstt.CfgAsttTitle,
+                    drCard = MessageBox.Show("WLAN card is not present. Are you sure youn want to continue", CfgAstt.CfgAsttTitle,
                         MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 
             }
             catch (Exception ex)
             {
-                drCard = MessageBox.Show("Unable to apply WLAN settings. Are you sure youn want to continue.", LanguageHandler.CfgAstt.CfgAsttTitle,
+                drCard = MessageBox.Show("Unable to apply WLAN settings. Are you sure youn want to continue.", CfgAstt.CfgAsttTitle,
                     MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 
                 BugsHandler.Instance.Log(ex, GetType().Namespace);
@@ -922,15 +918,15 @@ namespace CyreZo
                 bExists = ZeroConfigSettings.enable802LANSetting(true, ref iRes);
                 if (!bExists)
                     if (iRes == 1)
-                        drCard = MessageBox.Show("LAN card is not present. Are you sure youn want to continue", LanguageHandler.CfgAstt.CfgAsttTitle,
+                        drCard = MessageBox.Show("LAN card is not present. Are you sure youn want to continue", CfgAstt.CfgAsttTitle,
                             MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                     else if (iRes == 0)
-                        drCard = MessageBox.Show("Unable to apply 802 LAN settings. Are you sure youn want to continue", LanguageHandler.CfgAstt.CfgAsttTitle,
+                        drCard = MessageBox.Show("Unable to apply 802 LAN settings. Are you sure youn want to continue", CfgAstt.CfgAsttTitle,
                             MessageBoxButtons.YesNo, MessageBoxIcon.Question);
             }
             catch (Exception ex)
             {
-                drCard = MessageBox.Show(ex + "Unable to apply LAN settings. Are you sure youn want to continue.", LanguageHandler.CfgAstt.CfgAsttTitle,
+                drCard = MessageBox.Show(ex + "Unable to apply LAN settings. Are you sure youn want to continue.", CfgAstt.CfgAsttTitle,
                    MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 
                 BugsHandler.Instance.Log(ex, GetType().Namespace);

@@ -348,6 +348,76 @@ namespace CyreZo
             }
         }
 
+        /// <summary>
+        /// Makes the handler again, with the machine identity, after Close dropped it. The
+        /// collections must then be opened again.
+        /// </summary>
+        public void InitializeHandler()
+        {
+            lock (this)
+            {
+                handler = new ExtendedUtils.KeysHandler(getEntropy());
+                opened = false;
+            }
+        }
+
+        /// <summary>
+        /// Requires a prior Open. Saves the loaded keys and hashes encrypted with the machine
+        /// identity in the folder of the collections.
+        /// </summary>
+        public void GenerateLocalEncryptedCollections(string pathOfCollections)
+        {
+            lock (this)
+            {
+                if (!opened)
+                    throw new ApplicationException("Collections not loaded.");
+
+                handler.SaveLocalEncryptedCollections(pathOfCollections, handler.Keys, handler.Hashes);
+            }
+        }
+
+        /// <summary>
+        /// The text's bytes in the given encoding, encrypted under the named key, as base64 text.
+        /// </summary>
+        public string EncryptString(string keyName, string text, System.Text.Encoding encoding)
+        {
+            lock (this)
+                return Convert.ToBase64String(handler.Encrypt(getKey(keyName), encoding.GetBytes(text)));
+        }
+
+        /// <summary>
+        /// Encrypts the profile under the named key. A missing key or a null profile throws before
+        /// the file is touched, so a profile that could not be loaded stays as it is.
+        /// </summary>
+        public void SerializeProfile_CustomEncryption(string keyName, object objProfile, string strPath)
+        {
+            lock (this)
+            {
+                if (objProfile == null)
+                    throw new ApplicationException("No profile to encrypt for " + strPath);
+
+                handler.Serialize(getKey(keyName), objProfile, strPath);
+            }
+        }
+
+        /// <summary>
+        /// Decrypts the profile under the named key. A missing key, or a file that does not open
+        /// under it, throws.
+        /// </summary>
+        public object DeSerializeProfile_CustomEncryption(string keyName, string strPath)
+        {
+            lock (this)
+                return handler.Deserialize(getKey(keyName), strPath);
+        }
+
+        private string getKey(string keyName)
+        {
+            if ((handler == null) || (handler.Keys == null) || !handler.Keys.Contains(keyName))
+                throw new ApplicationException("Key " + keyName + " is not loaded.");
+
+            return handler.Keys[keyName];
+        }
+
         #endregion USER_INTERFACE
     }
 }

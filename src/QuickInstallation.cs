@@ -2,7 +2,6 @@ using System;
 
 using ZMUtilities;
 using GUIFuncLib;
-using BugsHandler;
 
 namespace CyreZo
 {
