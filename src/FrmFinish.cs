@@ -33,7 +33,7 @@ namespace CyreZo
 		{
 			InitializeComponent();
 			this.Closing += new CancelEventHandler(FrmFinish_Closing);
-			this.Activated += new EventHandler(FrmFinish_Activated);
+			this.VisibleChanged += new EventHandler(FrmFinish_VisibleChanged);
 
 			LanguageHandler.LanguageHandler lngHandler = LanguageHandler.LanguageHandler.Instance;
 			this.Text = GUIContext.companyName + lngHandler.getString(CfgAstt.CfgAsttTitle);
@@ -211,7 +211,7 @@ namespace CyreZo
 		}
 		#endregion
 
-		private void FrmFinish_Activated(object sender, System.EventArgs e)
+		private void FrmFinish_VisibleChanged(object sender, System.EventArgs e)
 		{
 			// The restart is offered only when drivers were chosen on the devices page.
 			chkRestart.Visible = GUIContext.SelectedDevices != null && GUIContext.SelectedDevices.Count > 0;

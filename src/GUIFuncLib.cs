@@ -329,10 +329,14 @@ namespace GUIFuncLib
             return device;
         }
 
+        /// <summary>
+        /// Raises MessageOccurred and lets the page repaint before the next step blocks it.
+        /// </summary>
         private void onMessage(string message, int percent)
         {
             if (MessageOccurred != null)
                 MessageOccurred(message, percent);
+            Application.DoEvents();
         }
     }
 
