@@ -14,6 +14,7 @@ namespace ZMCfgLib
     internal class Settings
     {
         internal const string STR_SETTINGS_FILE = "ZMSettings.xml";
+        private static readonly object sync = new object();
 
         internal static string ApplicationFolder
         {
@@ -31,7 +32,7 @@ namespace ZMCfgLib
         /// </summary>
         internal static void Set(string folder, string section, params string[] namesAndValues)
         {
-            lock (typeof(Settings))
+            lock (sync)
             {
                 XmlDocument doc = load(folder);
                 XmlElement element = doc.DocumentElement[section];
