@@ -187,17 +187,18 @@ namespace CyreZo
             if (bSCMServiceExists)
             {
                 UninstallationHandler.Instance.UninstallApplicationOnError(Path.Combine(ApplicationPath, @"Uninstall.exe"));
-                Application.Exit();
+                CloseZMConfigAsst();
             }
             else
             {
                 // A true result means the user answered No to continuing, so the application
-                // uninstalls itself and exits.
+                // uninstalls itself and exits. The process is ended outright: the pages cancel
+                // every close request, so Application.Exit would leave them open.
                 bSCMServiceExists = SetWLANSettings();
                 if (bSCMServiceExists)
                 {
                     UninstallationHandler.Instance.UninstallApplicationOnError(Path.Combine(ApplicationPath, @"Uninstall.exe"));
-                    Application.Exit();
+                    CloseZMConfigAsst();
                 }
                 else
                 {

@@ -16,13 +16,23 @@ using GUIFuncLib;
 namespace CyreZo.Tests
 {
     /// <summary>
-    /// A child of a test, started as "mono CyreZo.Tests.exe finish|cancel" in an application
-    /// folder of its own: ends the wizard from its last page, which exits the process.
+    /// A child of a test, started as "mono CyreZo.Tests.exe finish|cancel|wlan-no" in an
+    /// application folder of its own: ends the wizard from its last page, or answers No to the
+    /// start-up work's WLAN question on a machine without a card; either exits the process.
     /// </summary>
     public static class Program
     {
         public static int Main(string[] args)
         {
+            if (args[0] == "wlan-no")
+            {
+                Environment.SetEnvironmentVariable("CYREZO_MACHINE_ROOT", args[1]);
+                GUIContext.ShowForm(GUIContext.STR_WELCOME_FORM);
+                object context = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(GUIContext));
+                Ui.Answer(DialogResult.No, () => Ui.Call(context, "PerformInitialTasks"));
+                return 1;
+            }
+
             GUIContext.SelectedDevices.Add("6");
             GUIContext.ShowForm(GUIContext.STR_FINISH_FORM);
             Form finish = Ui.Page(GUIContext.STR_FINISH_FORM);

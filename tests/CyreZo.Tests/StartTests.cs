@@ -135,6 +135,9 @@ namespace CyreZo.Tests
             Assert.Equal(before, profiles.Select(File.ReadAllBytes).ToArray());
         }
 
+        /// <summary>
+        /// No ends the set-up: the application's uninstaller starts and the process exits.
+        /// </summary>
         [Fact]
         public void WlanCheck_AsksWithoutACard_AndNoEndsTheSetup()
         {
@@ -157,6 +160,16 @@ namespace CyreZo.Tests
             {
                 Environment.SetEnvironmentVariable("CYREZO_MACHINE_ROOT", Host.Machine);
             }
+
+            string app = Host.NewAppFolder();
+            string uninstaller = Path.Combine(app, "Uninstall.exe");
+            File.WriteAllText(uninstaller, "#!/bin/sh\necho ran > \"$(dirname \"$0\")/uninstalled\"\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + uninstaller).WaitForExit();
+            Assert.Equal(0, Host.Run(app, "CyreZo.Tests.exe", "wlan-no " + withoutWlan, 60));
+            string uninstalled = Path.Combine(app, "uninstalled");
+            for (int wait = 0; wait < 50 && !File.Exists(uninstalled); wait++)
+                System.Threading.Thread.Sleep(100);
+            Assert.True(File.Exists(uninstalled));
         }
 
         [Fact]
