@@ -105,16 +105,19 @@ namespace CyreZo.Tests
         }
 
         [Fact]
-        public void DriverInstall_ExtractsTheCab_RunsTheInstaller_AndCommitsTheDevice()
+        public void DriverInstall_RollsBackTheOldDriver_ExtractsTheCab_RunsTheInstaller_AndCommitsTheDevice()
         {
             Host.MakeDriverCab(Host.Bin, "6", Host.InstallingSetup("6"));
+            Directory.CreateDirectory(Path.Combine(Host.Bin, "Drivers/6"));
+            File.WriteAllText(Path.Combine(Host.Bin, "Drivers/6/uninstall.sh"), "echo uninstalled old 6 >> driver-runs.log\n");
+            Logger.Instance.Committed("6");
             GUIContext.SelectedDevices.Add("6");
             Form page = show(GUIContext.STR_DRVINS_FORM);
             Assert.Equal("Sony Ericsson WLAN PC Card", Ui.Field<TextBox>(page, "txtSelDevs").Text.Trim());
 
             Ui.Call(page, "btnFinish_Click");
 
-            Assert.Equal("installed 6", File.ReadAllText(Path.Combine(Host.Bin, "driver-runs.log")).Trim());
+            Assert.Equal(new[] { "uninstalled old 6", "installed 6" }, File.ReadAllLines(Path.Combine(Host.Bin, "driver-runs.log")));
             Assert.Equal("1", Host.Committed(Host.Bin, "6"));
             Assert.True(GUIContext.IsDriverInstall);
             Assert.True(Ui.Shown(GUIContext.STR_PROFILES_FORM));
