@@ -94,8 +94,9 @@ namespace GUIFuncLib
             try
             {
                 XmlDocument doc = new XmlDocument();
-                doc.Load(Path.Combine(appPath, STR_SUPPORT_DRIVER_FILE));
-                supportDriverPath = Path.Combine(appPath, STR_SUPPORT_DRIVER_FILE);
+                string path = Path.Combine(appPath, STR_SUPPORT_DRIVER_FILE);
+                doc.Load(path);
+                supportDriverPath = path;
                 supportDriver = this.supportDriver = doc;
                 return true;
             }

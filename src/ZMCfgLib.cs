@@ -23,7 +23,7 @@ namespace ZMCfgLib
 
         internal static string Get(string folder, string section, string name)
         {
-            XmlElement element = load(folder).DocumentElement[section];
+            XmlElement element = Load(Path.Combine(folder, STR_SETTINGS_FILE), "Settings").DocumentElement[section];
             return (element == null || !element.HasAttribute(name)) ? null : element.GetAttribute(name);
         }
 
@@ -34,7 +34,7 @@ namespace ZMCfgLib
         {
             lock (sync)
             {
-                XmlDocument doc = load(folder);
+                XmlDocument doc = Load(Path.Combine(folder, STR_SETTINGS_FILE), "Settings");
                 XmlElement element = doc.DocumentElement[section];
                 if (element == null)
                     element = (XmlElement)doc.DocumentElement.AppendChild(doc.CreateElement(section));
@@ -45,15 +45,17 @@ namespace ZMCfgLib
             }
         }
 
-        private static XmlDocument load(string folder)
+        /// <summary>
+        /// The file's document, or a new one holding only the root element when there is no file.
+        /// </summary>
+        internal static XmlDocument Load(string path, string root)
         {
             XmlDocument doc = new XmlDocument();
-            string path = Path.Combine(folder, STR_SETTINGS_FILE);
 
             if (File.Exists(path))
                 doc.Load(path);
             else
-                doc.AppendChild(doc.CreateElement("Settings"));
+                doc.AppendChild(doc.CreateElement(root));
             return doc;
         }
     }
@@ -124,13 +126,8 @@ namespace ZMCfgLib
         /// </summary>
         public void SavePlgMapEntry()
         {
-            XmlDocument doc = new XmlDocument();
             string path = Path.Combine(Settings.ApplicationFolder, STR_PLGMAP_FILE);
-
-            if (File.Exists(path))
-                doc.Load(path);
-            else
-                doc.AppendChild(doc.CreateElement("PlgMap"));
+            XmlDocument doc = Settings.Load(path, "PlgMap");
 
             foreach (string[] entry in plgMapEntries)
             {
