@@ -139,20 +139,19 @@ namespace CyreZo
             }
             else
             {
-                // Profile re-encryption, WLAN setup and shortcut creation run on a background
-                // thread, while this thread goes on to show the welcome form. Forms and the
-                // culture set below are not seen by that thread.
-                thrd = new Thread(new ThreadStart(PerformInitialTasks));
-                thrd.Start();
-
-                // The culture is set after the worker has started, so only this UI thread and the
-                // LanguageHandler get it.
+                // The culture is set on this UI thread only, and the LanguageHandler gets it.
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo(culture);
 
                 LanguageHandler.LanguageHandler.Instance.SelectedCulture = Thread.CurrentThread.CurrentUICulture;
 
                 if (!isSilent)
                     ShowForm(STR_WELCOME_FORM);
+
+                // Profile re-encryption, WLAN setup and shortcut creation run on a background
+                // thread, started once the welcome form is shown so that the WLAN question can be
+                // shown on this thread through that form. The culture set above is not seen by it.
+                thrd = new Thread(new ThreadStart(PerformInitialTasks));
+                thrd.Start();
 
                 ServiceHandler.Instance.InstallSCMService(GUIContext.ApplicationPath);
 
@@ -851,14 +850,12 @@ namespace CyreZo
                 bExists = ZeroConfigSettings.setWLANSetting();
                 BugsHandler.Instance.Log(LogInfoLevel.VERBOSE, "ZeroConfigSettings.SetWLANSettings()", GetType().Namespace);
                 if (!bExists)
-                    drCard = MessageBox.Show("WLAN card is not present. Are you sure youn want to continue", CfgAstt.CfgAsttTitle,
-                        MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+                    drCard = ShowQuestion("WLAN card is not present. Are you sure youn want to continue");
 
             }
             catch (Exception ex)
             {
-                drCard = MessageBox.Show("Unable to apply WLAN settings. Are you sure youn want to continue.", CfgAstt.CfgAsttTitle,
-                    MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+                drCard = ShowQuestion("Unable to apply WLAN settings. Are you sure youn want to continue.");
 
                 BugsHandler.Instance.Log(ex, GetType().Namespace);
             }
@@ -871,6 +868,18 @@ namespace CyreZo
             }
 
             return bExitConfig;
+        }
+
+        /// <summary>
+        /// Shows a Yes/No question. While the welcome form exists, the box is shown on that form's
+        /// thread, the wizard's, so that no two threads draw at once; without it (silent mode) the
+        /// box is shown on the calling thread.
+        /// </summary>
+        private static DialogResult ShowQuestion(string text)
+        {
+            Func<DialogResult> ask = () => MessageBox.Show(text, CfgAstt.CfgAsttTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+            Form welcome = (Form)forms[STR_WELCOME_FORM];
+            return welcome == null ? ask() : (DialogResult)welcome.Invoke(ask);
         }
 
         /// <summary>

@@ -60,7 +60,7 @@ namespace CyreZo.Tests
 
         /// <summary>
         /// Runs the action while answering every message box with the given button; returns the
-        /// texts of the boxes shown.
+        /// texts of the boxes shown on this thread.
         /// </summary>
         public static List<string> Answer(DialogResult answer, Action action)
         {
@@ -71,7 +71,8 @@ namespace CyreZo.Tests
             {
                 foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
                 {
-                    texts.Add((string)box.GetType().GetField("msgbox_text", ALL).GetValue(box));
+                    if (!box.InvokeRequired)
+                        texts.Add((string)box.GetType().GetField("msgbox_text", ALL).GetValue(box));
                     box.DialogResult = answer;
                 }
             };

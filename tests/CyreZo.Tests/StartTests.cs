@@ -136,7 +136,8 @@ namespace CyreZo.Tests
         }
 
         /// <summary>
-        /// No ends the set-up: the application's uninstaller starts and the process exits.
+        /// No ends the set-up: the application's uninstaller starts and the process exits. While
+        /// the welcome page is open, the start-up thread's question is shown on the page's thread.
         /// </summary>
         [Fact]
         public void WlanCheck_AsksWithoutACard_AndNoEndsTheSetup()
@@ -155,6 +156,20 @@ namespace CyreZo.Tests
                 Assert.True(exit);
                 Ui.Answer(DialogResult.Yes, () => exit = (bool)Ui.Call(context, "SetWLANSettings"));
                 Assert.False(exit);
+
+                GUIContext.ShowForm(GUIContext.STR_WELCOME_FORM);
+                System.Threading.Thread startUp = new System.Threading.Thread(() => exit = (bool)Ui.Call(context, "SetWLANSettings"));
+                startUp.IsBackground = true;
+                Assert.Equal(new[] { "WLAN card is not present. Are you sure youn want to continue" }, Ui.Answer(DialogResult.No, () =>
+                {
+                    startUp.Start();
+                    for (int wait = 0; wait < 500 && startUp.IsAlive; wait++)
+                    {
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(20);
+                    }
+                }));
+                Assert.True(exit);
             }
             finally
             {
