@@ -433,20 +433,24 @@ namespace CyreZo
 			this.btnCancel.Enabled =false;
 			this.Cursor=System.Windows.Forms.Cursors.WaitCursor;
 
-			// The result is ignored, so the wizard always moves on to the profiles step and marks
-			// drivers as installed, even after a failure.
-			installDriver();
+			// A failed install (logged by installDriver) marks nothing installed and keeps the
+			// wizard on this step.
+			bool installed=installDriver();
 
 			this.Cursor=System.Windows.Forms.Cursors.Default ;
-			GUIContext.IsDriverInstall=true;
+			if(installed)
+				GUIContext.IsDriverInstall=true;
 			this.lblStatus.Text ="";
 			this.DriverProgressBar.Value =0;
 			this.btnFinish.Enabled =true;			
 			this.btnBack.Enabled =true;					
 			this.btnCancel.Enabled =true;
 
-			GUIContext.HideForm ("FrmDriverInstall");
-			GUIContext.ShowForm ("FrmProfiles");
+			if(installed)
+			{
+				GUIContext.HideForm ("FrmDriverInstall");
+				GUIContext.ShowForm ("FrmProfiles");
+			}
 		}
 
 		private void FrmDriverInstall_Activated(object sender, System.EventArgs e)

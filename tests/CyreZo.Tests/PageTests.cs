@@ -126,7 +126,7 @@ namespace CyreZo.Tests
         }
 
         [Fact]
-        public void DriverInstall_AFailingInstallerCommitsNothing_PhoneAndWin95AreSkipped_AndTheBarFollowsTheList()
+        public void DriverInstall_AFailingInstallerCommitsNothing_PhoneAndWin95AreSkipped_TheBarFollowsTheList_AndAFailedInstallStaysOnThePage()
         {
             Host.MakeDriverCab(Host.Bin, "6", "exit 1\n");
             GUIContext.SelectedDevices.AddRange(new[] { "1", "2", "4", "6" });
@@ -144,6 +144,15 @@ namespace CyreZo.Tests
             Assert.False(Directory.Exists(Path.Combine(Host.Bin, "Drivers/Temp/7")));
             Assert.False(Directory.Exists(Path.Combine(Host.Bin, "Drivers/Temp/3")));
             Assert.Equal(10, bar.Value);
+
+            // An installer that the cab does not hold cannot be started: the install fails.
+            GUIContext.SupportDriver.GetElementById("6").SetAttribute("InstallString", "setup.exe");
+            GUIContext.SelectedDevices.Clear();
+            GUIContext.SelectedDevices.Add("6");
+            Ui.Call(page, "btnFinish_Click");
+            Assert.False(GUIContext.IsDriverInstall);
+            Assert.True(page.Visible);
+            Assert.False(Ui.Shown(GUIContext.STR_PROFILES_FORM));
         }
 
         [Fact]
