@@ -772,12 +772,12 @@ namespace CyreZo
                 }
                 sRetVal = subKeyShell.GetValue("").ToString();
                 // The registry command is expected to start with a quoted path; this keeps the
-                // text between the first character and the last double quote. Example:
-                // "C:\Mail\mail.exe" /mail gives C:\Mail\mail.exe. If the value has no quote,
-                // LastIndexOf returns -1, Substring throws, and the catch returns whatever sRetVal
+                // text between the first character and the next double quote. Example:
+                // "C:\Mail\mail.exe" "%1" gives C:\Mail\mail.exe. If the value has no quote,
+                // IndexOf returns -1, Substring throws, and the catch returns whatever sRetVal
                 // holds at that point, which is the whole unparsed command rather than an empty
                 // string.
-                sRetVal = sRetVal.Substring(1, sRetVal.LastIndexOf(Convert.ToChar(34)) - 1);
+                sRetVal = sRetVal.Substring(1, sRetVal.IndexOf(Convert.ToChar(34), 1) - 1);
                 subKeyShell.Close();
                 subKeyClasses.Close();
                 mainKeyClasses.Close();
@@ -811,7 +811,7 @@ namespace CyreZo
                 // Same quote-stripping as for the mail client: an unquoted command makes Substring
                 // throw, and the catch then returns the raw command text already stored in
                 // sRetVal.
-                sRetVal = sRetVal.Substring(1, sRetVal.LastIndexOf(Convert.ToChar(34)) - 1);
+                sRetVal = sRetVal.Substring(1, sRetVal.IndexOf(Convert.ToChar(34), 1) - 1);
                 subKeyShell.Close();
                 mainKeyClasses.Close();
                 return (sRetVal);

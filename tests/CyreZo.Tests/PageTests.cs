@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using System.Windows.Forms;
 using GUIFuncLib;
+using Microsoft.Win32;
 using Xunit;
 using ZMCfgLib;
 
@@ -201,6 +202,16 @@ namespace CyreZo.Tests
             Assert.Equal("", Host.Settings(Host.Bin, "Applications", "MessagingClient"));
             Assert.True(Ui.Shown(GUIContext.STR_DIALAC_FORM));
             Assert.Same(page, Ui.Field<Label>(page, "lblCaption1").FindForm());
+
+            // The default programs are the quoted paths of their registered commands.
+            Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Clients\Mail").SetValue("", "Mailer");
+            Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Clients\Mail\Mailer\shell\open\command").SetValue("", "\"/usr/bin/mailer\" \"%1\"");
+            Registry.ClassesRoot.CreateSubKey(@"htmlfile\shell\open\command").SetValue("", "\"/usr/bin/browser\" -nohome \"%1\"");
+            Ui.Field<RadioButton>(page, "radbtnEmailDefault").Checked = true;
+            Ui.Field<RadioButton>(page, "radbtnWebDefault").Checked = true;
+            Ui.Call(page, "btnFinish_Click");
+            Assert.Equal("/usr/bin/mailer", Host.Settings(Host.Bin, "Applications", "MailClient"));
+            Assert.Equal("/usr/bin/browser", Host.Settings(Host.Bin, "Applications", "WebClient"));
         }
 
         [Fact]
