@@ -38,14 +38,14 @@ typedef struct
 {
     uint32_t oem_id;
     uint32_t page_size;
-    uint32_t minimum_application_address;
-    uint32_t maximum_application_address;
-    uint32_t active_processor_mask;
+    void *minimum_application_address;
+    void *maximum_application_address;
+    uintptr_t active_processor_mask;
     uint32_t number_of_processors;
     uint32_t processor_type;
     uint32_t allocation_granularity;
-    uint32_t processor_level;
-    uint32_t processor_revision;
+    uint16_t processor_level;
+    uint16_t processor_revision;
 } SYSTEM_INFO;
 
 static const char *machine_root(void)
@@ -123,8 +123,8 @@ void GetSystemInfo(SYSTEM_INFO *info)
 
     memset(info, 0, sizeof *info);
     info->page_size = (uint32_t)sysconf(_SC_PAGESIZE);
-    info->minimum_application_address = 0x10000;
-    info->maximum_application_address = 0x7FFEFFFF;
+    info->minimum_application_address = (void *)0x10000;
+    info->maximum_application_address = (void *)0x7FFEFFFF;
     info->number_of_processors = processors > 0 ? (uint32_t)processors : 1;
     info->active_processor_mask = info->number_of_processors >= 32 ? 0xFFFFFFFFu : (1u << info->number_of_processors) - 1;
     info->processor_type = PROCESSOR_INTEL_PENTIUM;
