@@ -84,14 +84,14 @@ namespace CyreZo
         /// </summary>
         public static string GetMachineId()
         {
-            IntPtr ptrPointer;
+            IntPtr ptrPointer, ptrBuffer;
             int intRetval, intSize;
             IP_ADAPTER_INFO iau;
             string strMacAddress, strMachineId;
 
             strMacAddress = strMachineId = "";
 
-            ptrPointer = IntPtr.Zero;
+            ptrPointer = ptrBuffer = IntPtr.Zero;
 
             try
             {
@@ -103,7 +103,7 @@ namespace CyreZo
                 intRetval = ECWin32Lib.GetAdaptersInfo(ptrPointer, ref intSize);
 
                 //allocate memory...
-                ptrPointer = ECWin32Lib.AllocateMemory((uint)intSize);
+                ptrPointer = ptrBuffer = ECWin32Lib.AllocateMemory((uint)intSize);
 
                 //second call of get adapter info...
                 intRetval = ECWin32Lib.GetAdaptersInfo(ptrPointer, ref intSize);
@@ -139,7 +139,7 @@ namespace CyreZo
             }
             finally
             {
-                ECWin32Lib.DeallocateMemory(ptrPointer);
+                ECWin32Lib.DeallocateMemory(ptrBuffer);
             }
 
             // The processor part is read after the adapter walk. A failure there yields an empty

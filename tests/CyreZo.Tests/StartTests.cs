@@ -208,6 +208,11 @@ namespace CyreZo.Tests
         {
             // cpu type 586, revision model 15 and stepping 2 (3842), level family 6
             Assert.Equal("58638426-0A:1B:2C:3D:4E:5F", ECDevicesUtil.GetMachineId());
+            // The adapter buffer is freed after the walk: repeated calls keep no memory.
+            long before = lowMemory();
+            for (int i = 0; i < 100; i++)
+                ECDevicesUtil.GetMachineId();
+            Assert.True(lowMemory() - before < 50 * 4096);
 
             Environment.SetEnvironmentVariable("CYREZO_MACHINE_ROOT", null);
             try
@@ -218,6 +223,15 @@ namespace CyreZo.Tests
             {
                 Environment.SetEnvironmentVariable("CYREZO_MACHINE_ROOT", Host.Machine);
             }
+        }
+
+        /// <summary>
+        /// Bytes mapped below 2 GiB, where the Win32 stand-in's LocalAlloc takes its memory.
+        /// </summary>
+        private static long lowMemory()
+        {
+            return File.ReadAllLines("/proc/self/maps").Select(line => line.Split(' ')[0].Split('-').Select(a => Convert.ToInt64(a, 16)).ToArray())
+                .Where(range => range[1] <= 0x80000000L).Sum(range => range[1] - range[0]);
         }
     }
 }
