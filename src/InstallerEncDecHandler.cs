@@ -117,8 +117,8 @@ namespace CyreZo
 
         /// <summary>
         /// Loads the collections once: first the encrypted file, then the plain file if that fails
-        /// or bPlain is set. Later calls do nothing until Close. Calls are serialised on this
-        /// instance.
+        /// or bPlain is set. Later calls do nothing until Close; an Open after Close makes the
+        /// handler again. Calls are serialised on this instance.
         /// </summary>
         public void Open(string pathOfCollections, bool bPlain)
         {
@@ -129,6 +129,9 @@ namespace CyreZo
                 if (opened == false)
                 {
                     bool bNewRequired = false;
+
+                    if (handler == null)
+                        InitializeHandler();
 
                     if (handler.Keys == null)
                         handler.Keys = new ExtendedUtils.KeysCollection();

@@ -78,7 +78,7 @@ namespace CyreZo.Tests
         }
 
         [Fact]
-        public void Close_ThenInitializeHandler_GivesAWorkingHandler()
+        public void Close_ThenInitializeHandlerOrOpen_GivesAWorkingHandler()
         {
             handler.Open(folder, false);
             string key = handler.Handler.Keys[InstallerEncDecHandler.STR_KEY_FOR_APPDATA];
@@ -91,6 +91,11 @@ namespace CyreZo.Tests
             handler.Open(folder, false);
             string encrypted = handler.EncryptString(InstallerEncDecHandler.STR_KEY_FOR_APPDATA, "text", Encoding.ASCII);
             Assert.Equal("text", Encoding.ASCII.GetString(handler.Handler.Decrypt(key, Convert.FromBase64String(encrypted))));
+
+            handler.Close();
+            handler.Open(folder, false);
+            Assert.True(handler.IsOpen);
+            Assert.Equal(key, handler.Handler.Keys[InstallerEncDecHandler.STR_KEY_FOR_APPDATA]);
         }
     }
 }
