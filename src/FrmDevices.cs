@@ -46,7 +46,7 @@ namespace CyreZo
             InitializeComponent();
             // Hooked after InitializeComponent so the handler attaches to the built form; the
             // handler blocks every close request.
-            this.Closing += new CancelEventHandler(FrmDevices_Closing);
+            this.FormClosing += new FormClosingEventHandler(FrmDevices_Closing);
             LanguageHandler.LanguageHandler handler = LanguageHandler.LanguageHandler.Instance;
             //For Company Name
             this.Text = GUIContext.companyName + handler.getString(CfgAstt.CfgAsttTitle);
@@ -406,12 +406,12 @@ namespace CyreZo
 
         }
 
-        private void FrmDevices_Closing(object sender, CancelEventArgs e)
+        private void FrmDevices_Closing(object sender, FormClosingEventArgs e)
         {
-            // Closing is always cancelled, so the window frame's close button never shuts this
+            // A user's close is cancelled, so the window frame's close button never shuts this
             // form; leaving the step goes only through Next, Back or Cancel, which hide the form
-            // or hand off to GUIContext.
-            e.Cancel = true;
+            // or hand off to GUIContext. Windows shutdown and application exit still close it.
+            e.Cancel = e.CloseReason == CloseReason.UserClosing;
             return;
 		}
 

@@ -38,7 +38,7 @@ namespace CyreZo
 		public FrmDialAcnt()
 		{
 			InitializeComponent();
-			this.Closing += new CancelEventHandler(FrmDialAcnt_Closing);
+			this.FormClosing += new FormClosingEventHandler(FrmDialAcnt_Closing);
 
 			LanguageHandler.LanguageHandler lngHandler = LanguageHandler.LanguageHandler.Instance;
 			this.Text = GUIContext.companyName + lngHandler.getString(CfgAstt.CfgAsttTitle);
@@ -297,10 +297,10 @@ namespace CyreZo
 			GUIContext.CancelInstallation();
 		}
 
-		private void FrmDialAcnt_Closing(object sender, CancelEventArgs e)
+		private void FrmDialAcnt_Closing(object sender, FormClosingEventArgs e)
 		{
 			// As on the other pages, the window is left only through Back, Next or Cancel.
-			e.Cancel = true;
+			e.Cancel = e.CloseReason == CloseReason.UserClosing;
 		}
 	}
 }

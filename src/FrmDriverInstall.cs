@@ -278,7 +278,7 @@ namespace CyreZo
 			this.Name = "FrmDriverInstall";
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
 			this.Text = GUIFuncLib.ActiveLang.getString(CommonInterfaces.Common.FormTitle_CyreZoConfigurationAssistant);
-			this.Closing += new System.ComponentModel.CancelEventHandler(this.FrmDriverInstall_Closing);
+			this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FrmDriverInstall_Closing);
 			this.Activated += new System.EventHandler(this.FrmDriverInstall_Activated);
 			this.pnlBottom.ResumeLayout(false);
 			this.pnlTop.ResumeLayout(false);
@@ -474,10 +474,10 @@ namespace CyreZo
 			}
 		}
 
-		private void FrmDriverInstall_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+		private void FrmDriverInstall_Closing(object sender, System.Windows.Forms.FormClosingEventArgs e)
 		{
-			//--- Cancel Closing Event Param is true
-				e.Cancel =true;
+			//--- Cancel a user's close; Windows shutdown and application exit still close the form
+				e.Cancel = e.CloseReason == CloseReason.UserClosing;
 		}
 
 		

@@ -31,7 +31,7 @@ namespace CyreZo
 		public FrmFinish()
 		{
 			InitializeComponent();
-			this.Closing += new CancelEventHandler(FrmFinish_Closing);
+			this.FormClosing += new FormClosingEventHandler(FrmFinish_Closing);
 			this.VisibleChanged += new EventHandler(FrmFinish_VisibleChanged);
 
 			LanguageHandler.LanguageHandler lngHandler = LanguageHandler.LanguageHandler.Instance;
@@ -237,10 +237,10 @@ namespace CyreZo
 			GUIContext.CancelInstallation();
 		}
 
-		private void FrmFinish_Closing(object sender, CancelEventArgs e)
+		private void FrmFinish_Closing(object sender, FormClosingEventArgs e)
 		{
 			// As on the other pages, the window is left only through Back, Next or Cancel.
-			e.Cancel = true;
+			e.Cancel = e.CloseReason == CloseReason.UserClosing;
 		}
 	}
 }

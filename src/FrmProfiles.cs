@@ -299,7 +299,7 @@ namespace CyreZo
 			this.Name = "FrmProfiles";
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
 			this.Text = "`";
-			this.Closing += new System.ComponentModel.CancelEventHandler(this.FrmProfiles_Closing);
+			this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FrmProfiles_Closing);
 			this.Load += new System.EventHandler(this.FrmProfiles_Load);
 			this.pnlBottom.ResumeLayout(false);
 			this.pnlTop.ResumeLayout(false);
@@ -441,11 +441,12 @@ namespace CyreZo
 
 		// BUTTON EVENTS
 		#region BUTTON EVENTS
-		private void FrmProfiles_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+		private void FrmProfiles_Closing(object sender, System.Windows.Forms.FormClosingEventArgs e)
 		{
-			// Closing is always cancelled, so the window's close box does nothing; the page leaves
+			// A user's close is cancelled, so the window's close box does nothing; the page leaves
 			// the screen only through GUIContext hiding it or cancelling the installation.
-			e.Cancel = true;
+			// Windows shutdown and application exit still close it.
+			e.Cancel = e.CloseReason == CloseReason.UserClosing;
 		}
 
 		private void btnCancel_Click(object sender, System.EventArgs e)

@@ -27,9 +27,9 @@ namespace CyreZo
             // Required for Windows Form Designer support
             //
             InitializeComponent();
-            // The Closing handler is hooked up here rather than in InitializeComponent; it stops
-            // the form from being closed directly.
-            this.Closing += new CancelEventHandler(FrmStdApps_Closing);
+            // The FormClosing handler is hooked up here rather than in InitializeComponent; it
+            // stops the user from closing the form directly.
+            this.FormClosing += new FormClosingEventHandler(FrmStdApps_Closing);
 
             lngHandler = LanguageHandler.LanguageHandler.Instance;
 
@@ -739,11 +739,12 @@ namespace CyreZo
 
         }
 
-        private void FrmStdApps_Closing(object sender, CancelEventArgs e)
+        private void FrmStdApps_Closing(object sender, FormClosingEventArgs e)
         {
-            // Closing is always cancelled, so the window can never be closed from its title bar or
-            // by Alt+F4; leaving this step goes only through Back, Next or Cancel.
-            e.Cancel = true;
+            // A user's close is cancelled, so the window can never be closed from its title bar or
+            // by Alt+F4; leaving this step goes only through Back, Next or Cancel. Windows
+            // shutdown and application exit still close it.
+            e.Cancel = e.CloseReason == CloseReason.UserClosing;
         }
 
         private string GetDefaultMailClient()

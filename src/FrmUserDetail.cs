@@ -38,7 +38,7 @@ namespace CyreZo
 		public FrmUserDetail()
 		{
 			InitializeComponent();
-			this.Closing += new CancelEventHandler(FrmUserDetail_Closing);
+			this.FormClosing += new FormClosingEventHandler(FrmUserDetail_Closing);
 
 			LanguageHandler.LanguageHandler lngHandler = LanguageHandler.LanguageHandler.Instance;
 			this.Text = GUIContext.companyName + lngHandler.getString(CfgAstt.CfgAsttTitle);
@@ -309,10 +309,10 @@ namespace CyreZo
 			GUIContext.CancelInstallation();
 		}
 
-		private void FrmUserDetail_Closing(object sender, CancelEventArgs e)
+		private void FrmUserDetail_Closing(object sender, FormClosingEventArgs e)
 		{
 			// As on the other pages, the window is left only through Back, Next or Cancel.
-			e.Cancel = true;
+			e.Cancel = e.CloseReason == CloseReason.UserClosing;
 		}
 	}
 }

@@ -32,7 +32,7 @@ namespace CyreZo
 		public FrmWelcome()
 		{
 			InitializeComponent();
-            this.Closing += new System.ComponentModel.CancelEventHandler(this.FrmWelcome_Closing);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FrmWelcome_Closing);
 
             // The localized strings set below replace the texts InitializeComponent assigned, so
             // the constructor's values are the ones shown.
@@ -270,12 +270,12 @@ namespace CyreZo
 		private void btnBack_Click(object sender, System.EventArgs e)
 		{
 		}
-		private void FrmWelcome_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+		private void FrmWelcome_Closing(object sender, System.Windows.Forms.FormClosingEventArgs e)
 		{
-			// Every close request is cancelled, so the window never closes from the title bar,
+			// A user's close request is cancelled, so the window never closes from the title bar,
 			// Alt+F4 or code calling Close. Leaving the wizard goes through Cancel or by hiding
-			// this form.
-			e.Cancel = true;
+			// this form; Windows shutdown and application exit still close it.
+			e.Cancel = e.CloseReason == CloseReason.UserClosing;
 		}
 		private void FrmWelcome_Load(object sender, System.EventArgs e)
 		{
