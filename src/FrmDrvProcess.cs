@@ -27,8 +27,8 @@ namespace CyreZo
 		public FrmDrvProcess()
 		{
 			InitializeComponent();
-			// Each constructor subscribes to the shared handler's event, and nothing shown
-			// unsubscribes it.
+			// Each constructor subscribes to the shared handler's event; the job's end
+			// unsubscribes it before the dialog closes.
 			DriverHandler.Instance.MessageOccurred+=new MessageDelegate (Instance_MessageOccurred);
 			lngHandler=LanguageHandler.LanguageHandler.Instance;
 			this.lblMsg.Text=lngHandler.getString(CyreZo.CfgAstt.UnInstService);
@@ -179,6 +179,7 @@ namespace CyreZo
 				UninstallationHandler.Instance.DeleteFolder(GUIContext.ApplicationPath);
 			}
 			this.Cursor=Cursors.Default ;
+			DriverHandler.Instance.MessageOccurred-=new MessageDelegate (Instance_MessageOccurred);
 			// The dialog closes itself whichever job ran.
 			this.Close ();	
 		}
