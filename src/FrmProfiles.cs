@@ -460,13 +460,18 @@ namespace CyreZo
 			// a second click cannot run the update twice.
 			btnNext.Enabled = false;
 
-			UpdateProfiles();
-			// The standard-apps page is shown before this one is hidden, so one wizard page stays
-			// visible throughout the switch.
-			GUIContext.ShowForm("FrmStdApps");
+			// A failed save (logged by UpdateProfiles) keeps the wizard on this page.
+			if (UpdateProfiles())
+			{
+				// The standard-apps page is shown before this one is hidden, so one wizard page stays
+				// visible throughout the switch.
+				GUIContext.ShowForm("FrmStdApps");
 
-			btnNext.Enabled = true;
-			GUIContext.HideForm("FrmProfiles");
+				btnNext.Enabled = true;
+				GUIContext.HideForm("FrmProfiles");
+			}
+			else
+				btnNext.Enabled = true;
 		}
 
 		private void btnBack_Click(object sender, System.EventArgs e)
