@@ -793,9 +793,9 @@ namespace CyreZo
         /// </summary>
         private void SaveProfile(string strPath, Profile objProfile, bool blnIsNew)
         {
+            XmlTextWriter objXmlWriter = null;
             try
             {
-                XmlTextWriter objXmlWriter = null;
                 if (!blnIsNew)
                     objXmlWriter = new XmlTextWriter(strPath, Encoding.UTF8);
                 else
@@ -809,6 +809,8 @@ namespace CyreZo
             }
             catch (Exception)
             {
+                if (objXmlWriter != null)
+                    objXmlWriter.Close();
                 throw;
             }
         }
