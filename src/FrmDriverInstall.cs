@@ -295,6 +295,7 @@ namespace CyreZo
 				string ArgStr,strInstallString,deviceID,driverPath,DeviceName;
 				int exitCode;
 				int perc=0;
+				bool allInstalled=true;
 				this.DriverProgressBar.Show ();
 				this.DriverProgressBar.Minimum  = 0;
 				this.DriverProgressBar.Maximum  = 100;
@@ -383,8 +384,8 @@ namespace CyreZo
 						exitCode=Logger.Instance.RunProcess(driverPath,strInstallString,ArgStr);
 						Application.DoEvents();
 						DriverHandler.Instance.CheckProcessStillRunning();
-						// Only a zero exit code commits the device; any other code is neither
-						// logged nor reported, and the loop moves on.
+						// Only a zero exit code commits the device; any other code is logged as a
+						// failed install, the loop moves on, and the method then returns false.
 						if(exitCode==0)
 						{
 							DeviceName=((XmlNode)child.Attributes ["DispName"]).InnerText; 
@@ -398,6 +399,11 @@ namespace CyreZo
 							if (deviceID == "8" )
 								ZMCfgHandler.Instance.AddWLANVodafoneEntry();
 						}
+						else
+						{
+							Logger.Instance.ConfigLogger.Log ("Installation of Driver "+((XmlNode)child.Attributes ["DispName"]).InnerText+" failed with exit code "+exitCode);
+							allInstalled=false;
+						}
 					}
 					// Advances even when the device has no XML entry, is skipped, or its installer
 					// fails, so the bar tracks position in the list, not success. With 4 devices
@@ -405,7 +411,7 @@ namespace CyreZo
 					DriverProgressBar.Value=(i+1)*perc+10;
 					Application.DoEvents();
 				}
-				return true;
+				return allInstalled;
 			}
 			catch(Exception ex)
 			{
