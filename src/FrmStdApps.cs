@@ -751,11 +751,12 @@ namespace CyreZo
         {
             //We will default to an empty return string
             string sRetVal = "";
+            RegistryKey subKeyClasses = null, subKeyShell = null;
             try
             {
                 RegistryKey mainKeyClasses = Registry.LocalMachine;
                 if (mainKeyClasses == null) return (sRetVal);
-                RegistryKey subKeyClasses = mainKeyClasses.OpenSubKey("SOFTWARE\\Clients\\Mail", false);
+                subKeyClasses = mainKeyClasses.OpenSubKey("SOFTWARE\\Clients\\Mail", false);
                 if (subKeyClasses == null)
                 {
                     mainKeyClasses.Close();
@@ -764,7 +765,7 @@ namespace CyreZo
                 // The default value of SOFTWARE\Clients\Mail names the chosen mail client's
                 // subkey; its shell\open\command holds the launch command. If that default value
                 // is missing, ToString throws and the catch returns an empty string.
-                RegistryKey subKeyShell = subKeyClasses.OpenSubKey(subKeyClasses.GetValue("").ToString() + "\\shell\\open\\command");
+                subKeyShell = subKeyClasses.OpenSubKey(subKeyClasses.GetValue("").ToString() + "\\shell\\open\\command");
                 if (subKeyShell == null)
                 {
                     subKeyClasses.Close();
@@ -787,12 +788,15 @@ namespace CyreZo
             }
             catch
             {
+                // The subkeys opened before the failure are closed here.
+                if (subKeyShell != null) subKeyShell.Close();
+                if (subKeyClasses != null) subKeyClasses.Close();
                 return (sRetVal);
             }
         }
         private string GetDefaultBrowser()
         {
-            RegistryKey mainKeyClasses;
+            RegistryKey mainKeyClasses, subKeyShell = null;
             //We will default to an empty return string
             string sRetVal = "";
             try
@@ -802,7 +806,7 @@ namespace CyreZo
                 mainKeyClasses = Registry.ClassesRoot;
                 if (mainKeyClasses == null) return (sRetVal);
 
-                RegistryKey subKeyShell = mainKeyClasses.OpenSubKey("htmlfile\\shell\\open\\command", false);
+                subKeyShell = mainKeyClasses.OpenSubKey("htmlfile\\shell\\open\\command", false);
                 if (subKeyShell == null)
                 {
                     mainKeyClasses.Close();
@@ -820,6 +824,7 @@ namespace CyreZo
             }
             catch
             {
+                if (subKeyShell != null) subKeyShell.Close();
                 return (sRetVal);
             }
         }
@@ -827,11 +832,12 @@ namespace CyreZo
         {
             //We will default to an empty return string
             string sRetVal = "";
+            RegistryKey subKeyClasses = null;
             try
             {
                 RegistryKey mainKeyClasses = Registry.LocalMachine;
                 if (mainKeyClasses == null) return (sRetVal);
-                RegistryKey subKeyClasses = mainKeyClasses.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\App Paths\\MSNMSGR.EXE", false);
+                subKeyClasses = mainKeyClasses.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\App Paths\\MSNMSGR.EXE", false);
                 if (subKeyClasses == null)
                 {
                     mainKeyClasses.Close();
@@ -848,6 +854,7 @@ namespace CyreZo
             }
             catch
             {
+                if (subKeyClasses != null) subKeyClasses.Close();
                 return (sRetVal);
             }
         }
