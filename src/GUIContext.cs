@@ -479,6 +479,7 @@ namespace CyreZo
                 RegistryKey key2 = localMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run", true);
                 if (key2.GetValue("CyreZo") != null)
                     key2.DeleteValue("CyreZo");
+                key2.Close();
             }
             catch (Exception)
             {
