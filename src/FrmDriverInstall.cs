@@ -376,11 +376,11 @@ namespace CyreZo
 					{
 						// Missing InstallArg, InstallString or DispName attributes throw here and
 						// end the install for every later device.
-						ArgStr=((XmlNode)child.Attributes["InstallArg"]).InnerText; 
-						strInstallString=((XmlNode)child.Attributes["InstallString"]).InnerText;
-						lblStatus.Text=lngHandler.getString(CyreZo.CfgAstt.InstDrvFor)+" "+((XmlNode)child.Attributes["DispName"]).InnerText+"...";
+						ArgStr=child.Attributes["InstallArg"].InnerText; 
+						strInstallString=child.Attributes["InstallString"].InnerText;
+						lblStatus.Text=lngHandler.getString(CyreZo.CfgAstt.InstDrvFor)+" "+child.Attributes["DispName"].InnerText+"...";
 						Application.DoEvents();
-						Logger.Instance.ConfigLogger.Log ("Start Installing Driver of "+((XmlNode)child.Attributes ["DispName"]).InnerText);
+						Logger.Instance.ConfigLogger.Log ("Start Installing Driver of "+child.Attributes["DispName"].InnerText);
 						exitCode=Logger.Instance.RunProcess(driverPath,strInstallString,ArgStr);
 						Application.DoEvents();
 						DriverHandler.Instance.CheckProcessStillRunning();
@@ -388,7 +388,7 @@ namespace CyreZo
 						// failed install, the loop moves on, and the method then returns false.
 						if(exitCode==0)
 						{
-							DeviceName=((XmlNode)child.Attributes ["DispName"]).InnerText; 
+							DeviceName=child.Attributes["DispName"].InnerText; 
 							Logger.Instance.ConfigLogger.Log ("Installation of Driver "+DeviceName+" successfully completed");
 							Logger.Instance.Committed (deviceID);
 							
@@ -401,7 +401,7 @@ namespace CyreZo
 						}
 						else
 						{
-							Logger.Instance.ConfigLogger.Log ("Installation of Driver "+((XmlNode)child.Attributes ["DispName"]).InnerText+" failed with exit code "+exitCode);
+							Logger.Instance.ConfigLogger.Log ("Installation of Driver "+child.Attributes["DispName"].InnerText+" failed with exit code "+exitCode);
 							allInstalled=false;
 						}
 					}

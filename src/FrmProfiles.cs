@@ -333,7 +333,7 @@ namespace CyreZo
 
 				int index=0;
 				// A null result leaves only the "Manually" entry in the list.
-				ProfileInfo[] profiles = ProfileHandler.Instance.GetProfiles( (NetworkType)NetworkType.GSM_GPRS);
+				ProfileInfo[] profiles = ProfileHandler.Instance.GetProfiles( NetworkType.GSM_GPRS);
 				if(profiles!=null)
 				foreach(ProfileInfo profile in profiles)
 				{
@@ -365,7 +365,7 @@ namespace CyreZo
 				cmbEDGE.Items.Add(item);
 
 				int index=0;
-				ProfileInfo[] profiles = ProfileHandler.Instance.GetProfiles( (NetworkType)NetworkType.EDGE);
+				ProfileInfo[] profiles = ProfileHandler.Instance.GetProfiles( NetworkType.EDGE);
 				if(profiles!=null)
 				foreach(ProfileInfo profile in profiles)
 				{
@@ -393,7 +393,7 @@ namespace CyreZo
 				cmbUTMS.Items.Add(item);
 
                 int index=1;
-				ProfileInfo[] profiles = ProfileHandler.Instance.GetProfiles( (NetworkType)NetworkType.UMTS);
+				ProfileInfo[] profiles = ProfileHandler.Instance.GetProfiles( NetworkType.UMTS);
 				if(profiles!=null)
                     foreach(ProfileInfo profile in profiles)
 				{
@@ -421,7 +421,7 @@ namespace CyreZo
 				cmbWifi.Items.Add(item);
 
 				int index=0;
-				ProfileInfo[] profiles = ProfileHandler.Instance.GetProfiles( (NetworkType)NetworkType.WIFI);
+				ProfileInfo[] profiles = ProfileHandler.Instance.GetProfiles( NetworkType.WIFI);
 				if(profiles!=null)
 					foreach(ProfileInfo profile in profiles)
 				{

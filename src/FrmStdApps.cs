@@ -779,7 +779,7 @@ namespace CyreZo
                 // IndexOf returns -1, Substring throws, and the catch returns whatever sRetVal
                 // holds at that point, which is the whole unparsed command rather than an empty
                 // string.
-                sRetVal = sRetVal.Substring(1, sRetVal.IndexOf(Convert.ToChar(34), 1) - 1);
+                sRetVal = sRetVal.Substring(1, sRetVal.IndexOf('"', 1) - 1);
                 subKeyShell.Close();
                 subKeyClasses.Close();
                 mainKeyClasses.Close();
@@ -816,7 +816,7 @@ namespace CyreZo
                 // Same quote-stripping as for the mail client: an unquoted command makes Substring
                 // throw, and the catch then returns the raw command text already stored in
                 // sRetVal.
-                sRetVal = sRetVal.Substring(1, sRetVal.IndexOf(Convert.ToChar(34), 1) - 1);
+                sRetVal = sRetVal.Substring(1, sRetVal.IndexOf('"', 1) - 1);
                 subKeyShell.Close();
                 mainKeyClasses.Close();
                 return (sRetVal);

@@ -42,14 +42,14 @@ namespace CyreZo
 			// The title prefixes companyName, and the top caption below reuses this title, so this
 			// line must run before that caption is built.
 			this.Text = GUIContext.companyName + currentInstance.getString(CfgAstt.CfgAsttTitle);
-			((Control)this.btnBack).Text = currentInstance.getString(Common.Back);
-			((Control)this.btnCancel).Text = currentInstance.getString(Common.Cancel);
-			((Control)this.btnHelp).Text = currentInstance.getString(Common.Help);
-			((Control)this.btnNext).Text = currentInstance.getString(Common.Next);
-			((Control)this.lblCaption1).Text = currentInstance.getString(CfgAstt.WelcomeScr);
-			((Control)this.lblCaption2).Text = currentInstance.getString(CfgAstt.WelcomeCap1);
-			((Control)this.lblTopCaption).Text = currentInstance.getString(CfgAstt.WelcomeCap2) + this.Text + ".";
-			((Control)this.lblTopCaption2).Text = currentInstance.getString(CfgAstt.WelcomeDet1) + GUIContext.companyName + "." + Environment.NewLine + Environment.NewLine +
+			this.btnBack.Text = currentInstance.getString(Common.Back);
+			this.btnCancel.Text = currentInstance.getString(Common.Cancel);
+			this.btnHelp.Text = currentInstance.getString(Common.Help);
+			this.btnNext.Text = currentInstance.getString(Common.Next);
+			this.lblCaption1.Text = currentInstance.getString(CfgAstt.WelcomeScr);
+			this.lblCaption2.Text = currentInstance.getString(CfgAstt.WelcomeCap1);
+			this.lblTopCaption.Text = currentInstance.getString(CfgAstt.WelcomeCap2) + this.Text + ".";
+			this.lblTopCaption2.Text = currentInstance.getString(CfgAstt.WelcomeDet1) + GUIContext.companyName + "." + Environment.NewLine + Environment.NewLine +
 											currentInstance.getString(CfgAstt.WelcomeDet2) + GUIContext.companyName + "." + Environment.NewLine + Environment.NewLine +
 											currentInstance.getString(CfgAstt.WelcomeDet3);
 

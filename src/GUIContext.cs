@@ -361,7 +361,7 @@ namespace CyreZo
                         string strsilent, strdrv;
 
                         for (int iLoop = 0; iLoop < args.Length; iLoop++)
-                            Logger.Instance.ConfigLogger.Log("Argument " + iLoop + "=" + args[iLoop].ToString());
+                            Logger.Instance.ConfigLogger.Log("Argument " + iLoop + "=" + args[iLoop]);
                         
                         // Command-line forms: "/s /u [drv]" removes the startup entry and
                         // shortcuts and runs driver processing; "/s /i silent" installs a driver;
