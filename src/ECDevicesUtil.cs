@@ -15,7 +15,7 @@ namespace CyreZo
         /// </summary>
         public static string getVolumeSerialNumber(string strDrive)
         {
-            StringBuilder sbRootPathName, sbVolumeName, sbFileSysName;
+            StringBuilder sbRootPathName, sbVolumeName;
             uint unVolumeSerial, unMaxCompLen, unFileSysFlags;
             string strVolumeSerial = "";
 

@@ -282,7 +282,6 @@ namespace CyreZo
                 objAdapterList = new ArrayList();
                 objPCCardModemList = new ArrayList();
 
-                TreeNode objTreeNadapters;
                 TreeNode objTreeAdapters = new TreeNode();
                 objTreeAdapters.Text = ActiveLang.getString(Common.NetworkAdapters);
                 DriverHandler.Instance.GetInstalledDevices(objAdapterList, objPCCardModemList);

@@ -630,7 +630,6 @@ namespace CyreZo
         {
             string[] s, strFilesDir, dir;
             string strBaseDir1;
-            int iCount = 0;
             strBaseDir1 = null;
             Type profileType1;
             Profile profTemp = null;
@@ -669,8 +668,6 @@ namespace CyreZo
                             {
                                 Logger.Instance.ConfigLogger.Log(ex.Message);
                             }
-                            iCount++;
-
                         }
 
 
@@ -692,7 +689,6 @@ namespace CyreZo
         {
             string[] s, strFilesDir, dir;
             string strBaseDir1;
-            int iCount = 0;
             strBaseDir1 = null;
             Type profileType1;
             Profile profTemp = null;
@@ -726,8 +722,6 @@ namespace CyreZo
                             {
                                 Logger.Instance.ConfigLogger.Log(ex.Message);
                             }
-                            iCount++;
-
                         }
 
 

@@ -38,8 +38,6 @@ namespace CyreZo
             // Before a suffix is assigned, strEmail is null, so the address at this point is just
             // the user name followed by "@".
             strEmail = strUserName + "@" + strEmail;
-           
-            strProductKey = strProductKey;
         }
         /// <summary>
         /// Configures the installation at most once per process; UserConfig blocks repeat calls.
