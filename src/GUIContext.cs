@@ -201,14 +201,14 @@ namespace CyreZo
                 }
                 else
                 {
-                    SetEncryptiononProfiles();
+                    SetEncryptionOnProfiles();
                     // The shared handler is closed and cleared here so that
-                    // SetEncryptiononHealthCheck re-initialises and reopens it with false rather
+                    // SetEncryptionOnHealthCheck re-initialises and reopens it with false rather
                     // than reusing the profile-mode session.
                     objEncDecHandler.Close();
                     objEncDecHandler = null;
                     
-                    SetEncryptiononHealthCheck();
+                    SetEncryptionOnHealthCheck();
 
                     CreateShortCuts(true);
                 }
@@ -412,11 +412,11 @@ namespace CyreZo
                             }
                             else if (args[1].ToLower() == "/qi")
                             {
-                                QuickInstallation objSisInstallaion = new QuickInstallation();
-                                objSisInstallaion.ProductKey = args[2];
-                                objSisInstallaion.EmailSuffix = args[3];
-                                objSisInstallaion.StartInstallation();
-                                objSisInstallaion = null;
+                                QuickInstallation objQuickInstallation = new QuickInstallation();
+                                objQuickInstallation.ProductKey = args[2];
+                                objQuickInstallation.EmailSuffix = args[3];
+                                objQuickInstallation.StartInstallation();
+                                objQuickInstallation = null;
 
                                 // The quick-install settings are applied first. The silent context
                                 // then runs the background setup and exits the process itself,
@@ -546,7 +546,7 @@ namespace CyreZo
         /// Encrypts ZMPrerequisites.xml in place under "KeyForAppData". Failures appear as a
         /// message box and are not rethrown.
         /// </summary>
-        private void SetEncryptiononHealthCheck()
+        private void SetEncryptionOnHealthCheck()
         {
             try
             {
@@ -601,7 +601,7 @@ namespace CyreZo
         /// and before re-encryption with the application key. Running the steps in another order
         /// would make the files unreadable with either key.
         /// </summary>
-        private void SetEncryptiononProfiles()
+        private void SetEncryptionOnProfiles()
         {
 
             try
@@ -628,10 +628,10 @@ namespace CyreZo
         /// </summary>
         private void EncryptProfiles(string strKey)
         {
-            string[] s, strFilesDir, dir;
-            string strBaseDir1;
-            strBaseDir1 = null;
-            Type profileType1;
+            string[] strTypeDirs, strFilesDir, dir;
+            string strBaseDir;
+            strBaseDir = null;
+            Type tyProfileType;
             Profile profTemp = null;
             try
             {
@@ -641,26 +641,26 @@ namespace CyreZo
                     // A top-level folder whose path contains neither "Predefined" nor
                     // "UserDefined" gets a null base name. Path.Combine then throws, which aborts
                     // the whole pass through the outer rethrow.
-                    strBaseDir1 = getBaseDirectotyName(dir[k]);
-                    s = Directory.GetDirectories(System.IO.Path.Combine(
+                    strBaseDir = getBaseDirectoryName(dir[k]);
+                    strTypeDirs = Directory.GetDirectories(System.IO.Path.Combine(
                         System.IO.Path.Combine(execFolder, "Profiles"),
-                        strBaseDir1));
+                        strBaseDir));
 
-                    for (int i = 0; i < s.Length; ++i)
+                    for (int i = 0; i < strTypeDirs.Length; ++i)
                     {
-                        profileType1 = profileType(s[i]);
+                        tyProfileType = profileType(strTypeDirs[i]);
 
-                        // s[i] is already a full path, so Path.Combine returns it unchanged and
-                        // the base folders combined before it have no effect.
+                        // strTypeDirs[i] is already a full path, so Path.Combine returns it unchanged
+                        // and the base folders combined before it have no effect.
                         strFilesDir = Directory.GetFiles(System.IO.Path.Combine(
                             System.IO.Path.Combine(
                             System.IO.Path.Combine(execFolder, "Profiles")
-                            , strBaseDir1), s[i]), "*.xml");
+                            , strBaseDir), strTypeDirs[i]), "*.xml");
                         for (int j = 0; j < strFilesDir.Length; ++j)
                         {
                             try
                             {
-                                profTemp = LoadProfile(strFilesDir[j], profileType1);
+                                profTemp = LoadProfile(strFilesDir[j], tyProfileType);
                                 objEncDecHandler.SerializeProfile_CustomEncryption(strKey, profTemp, strFilesDir[j]);
                             }
 
@@ -687,29 +687,29 @@ namespace CyreZo
         /// </summary>
         private void DecryptProfiles(string strKey)
         {
-            string[] s, strFilesDir, dir;
-            string strBaseDir1;
-            strBaseDir1 = null;
-            Type profileType1;
+            string[] strTypeDirs, strFilesDir, dir;
+            string strBaseDir;
+            strBaseDir = null;
+            Type tyProfileType;
             Profile profTemp = null;
             try
             {
                 dir = Directory.GetDirectories(System.IO.Path.Combine(execFolder, "Profiles"));
                 for (int k = 0; k < dir.Length; k++)
                 {
-                    strBaseDir1 = getBaseDirectotyName(dir[k]);
-                    s = Directory.GetDirectories(System.IO.Path.Combine(
+                    strBaseDir = getBaseDirectoryName(dir[k]);
+                    strTypeDirs = Directory.GetDirectories(System.IO.Path.Combine(
                         System.IO.Path.Combine(execFolder, "Profiles"),
-                        strBaseDir1));
+                        strBaseDir));
 
-                    for (int i = 0; i < s.Length; ++i)
+                    for (int i = 0; i < strTypeDirs.Length; ++i)
                     {
-                        profileType1 = profileType(s[i]);
+                        tyProfileType = profileType(strTypeDirs[i]);
 
                         strFilesDir = Directory.GetFiles(System.IO.Path.Combine(
                             System.IO.Path.Combine(
                             System.IO.Path.Combine(execFolder, "Profiles")
-                            , strBaseDir1), s[i]), "*.xml");
+                            , strBaseDir), strTypeDirs[i]), "*.xml");
                         for (int j = 0; j < strFilesDir.Length; ++j)
                         {
                             try
@@ -740,7 +740,7 @@ namespace CyreZo
         /// IndexOf greater than 0 means a match at the very start of the path is ignored. When
         /// neither name is present, the result is null.
         /// </summary>
-        private string getBaseDirectotyName(string strPath)
+        private string getBaseDirectoryName(string strPath)
         {
             string strValue = null;
             try
