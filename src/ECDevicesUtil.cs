@@ -86,7 +86,7 @@ namespace CyreZo
         {
             IntPtr ptrPointer, ptrBuffer;
             int intRetval, intSize;
-            IP_ADAPTER_INFO iau;
+            IP_ADAPTER_INFO adapterInfo;
             string strMacAddress, strMachineId;
 
             strMacAddress = strMachineId = "";
@@ -115,18 +115,18 @@ namespace CyreZo
                     // call.
                     while (ptrPointer != IntPtr.Zero)
                     {
-                        iau = new IP_ADAPTER_INFO(ptrPointer);
+                        adapterInfo = new IP_ADAPTER_INFO(ptrPointer);
 
                         // Only the first Ethernet adapter counts, so the identity stays the same
                         // however many adapters follow.
-                        if ((strMacAddress.Length == 0) && (iau.Type == ECWin32Lib.MIB_IF_TYPE_ETHERNET))
+                        if ((strMacAddress.Length == 0) && (adapterInfo.Type == ECWin32Lib.MIB_IF_TYPE_ETHERNET))
                         {
-                            strMacAddress = ECDevicesUtil.getMACString(iau.Address, iau.AddressLength);
+                            strMacAddress = ECDevicesUtil.getMACString(adapterInfo.Address, adapterInfo.AddressLength);
                         }
 
                         // Stops if a record links to itself, so the walk cannot loop forever.
-                        if (ptrPointer != iau.Next)
-                            ptrPointer = iau.Next;
+                        if (ptrPointer != adapterInfo.Next)
+                            ptrPointer = adapterInfo.Next;
                         else
                             break;
                     }

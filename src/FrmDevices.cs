@@ -256,7 +256,7 @@ namespace CyreZo
             this.Name = "FrmDevices";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = ActiveLang.getString(Common.FormTitle_CyreZoConfigurationAssistant);
-            this.Load += new System.EventHandler(this.Modems_Load);
+            this.Load += new System.EventHandler(this.FrmDevices_Load);
             this.pnlTop.ResumeLayout(false);
             this.pnlBottom.ResumeLayout(false);
             this.ResumeLayout(false);
@@ -269,7 +269,7 @@ namespace CyreZo
         /// cards. objInstalledDevice collects every name shown so GetSupportedGPRSDevice can match
         /// against it.
         /// </summary>
-        private void Modems_Load(object sender, System.EventArgs e)
+        private void FrmDevices_Load(object sender, System.EventArgs e)
         {
             try
             {

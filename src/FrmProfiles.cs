@@ -18,11 +18,11 @@ namespace CyreZo
 		private System.Windows.Forms.Label lblSelectNetwork;
 		private System.Windows.Forms.Label lblGSM;
 		private System.Windows.Forms.Label lblEDGE;
-		private System.Windows.Forms.Label lblUTMS;
+		private System.Windows.Forms.Label lblUMTS;
 		private System.Windows.Forms.Label lblWifi;
 		private System.Windows.Forms.ComboBox cmbGSM;
 		private System.Windows.Forms.ComboBox cmbEDGE;
-		private System.Windows.Forms.ComboBox cmbUTMS;
+		private System.Windows.Forms.ComboBox cmbUMTS;
 		private System.Windows.Forms.ComboBox cmbWifi;
 		private System.Windows.Forms.Panel pnlBottom;
 		private System.Windows.Forms.Button btnHelp;
@@ -60,7 +60,7 @@ namespace CyreZo
 
             lblSelectNetwork.Text = activeLang.getString(CfgAstt.CfgProf3);
             lblWifi.Text = activeLang.getString(CfgAstt.CfgProf4);
-            lblUTMS.Text = activeLang.getString(Common.UMTS);
+            lblUMTS.Text = activeLang.getString(Common.UMTS);
         }
 
 		/// <summary>
@@ -89,11 +89,11 @@ namespace CyreZo
 			this.lblSelectNetwork = new System.Windows.Forms.Label();
 			this.lblGSM = new System.Windows.Forms.Label();
 			this.lblEDGE = new System.Windows.Forms.Label();
-			this.lblUTMS = new System.Windows.Forms.Label();
+			this.lblUMTS = new System.Windows.Forms.Label();
 			this.lblWifi = new System.Windows.Forms.Label();
 			this.cmbGSM = new System.Windows.Forms.ComboBox();
 			this.cmbEDGE = new System.Windows.Forms.ComboBox();
-			this.cmbUTMS = new System.Windows.Forms.ComboBox();
+			this.cmbUMTS = new System.Windows.Forms.ComboBox();
 			this.cmbWifi = new System.Windows.Forms.ComboBox();
 			this.pnlBottom = new System.Windows.Forms.Panel();
 			this.btnHelp = new System.Windows.Forms.Button();
@@ -132,13 +132,13 @@ namespace CyreZo
 			this.lblEDGE.TabIndex = 4;
 			this.lblEDGE.Text = GUIFuncLib.ActiveLang.getString(Common.Edge);
 			// 
-			// lblUTMS
+			// lblUMTS
 			// 
-			this.lblUTMS.Location = new System.Drawing.Point(63, 240);
-			this.lblUTMS.Name = "lblUTMS";
-			this.lblUTMS.Size = new System.Drawing.Size(104, 24);
-			this.lblUTMS.TabIndex = 5;
-			this.lblUTMS.Text = GUIFuncLib.ActiveLang.getString(Common.UMTS);
+			this.lblUMTS.Location = new System.Drawing.Point(63, 240);
+			this.lblUMTS.Name = "lblUMTS";
+			this.lblUMTS.Size = new System.Drawing.Size(104, 24);
+			this.lblUMTS.TabIndex = 5;
+			this.lblUMTS.Text = GUIFuncLib.ActiveLang.getString(Common.UMTS);
 			// 
 			// lblWifi
 			// 
@@ -164,13 +164,13 @@ namespace CyreZo
 			this.cmbEDGE.Size = new System.Drawing.Size(160, 21);
 			this.cmbEDGE.TabIndex = 13;
 			// 
-			// cmbUTMS
+			// cmbUMTS
 			// 
-			this.cmbUTMS.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-			this.cmbUTMS.Location = new System.Drawing.Point(248, 240);
-			this.cmbUTMS.Name = "cmbUTMS";
-			this.cmbUTMS.Size = new System.Drawing.Size(160, 21);
-			this.cmbUTMS.TabIndex = 14;
+			this.cmbUMTS.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			this.cmbUMTS.Location = new System.Drawing.Point(248, 240);
+			this.cmbUMTS.Name = "cmbUMTS";
+			this.cmbUMTS.Size = new System.Drawing.Size(160, 21);
+			this.cmbUMTS.TabIndex = 14;
 			// 
 			// cmbWifi
 			// 
@@ -285,11 +285,11 @@ namespace CyreZo
 			this.Controls.Add(this.pnlTop);
 			this.Controls.Add(this.pnlBottom);
 			this.Controls.Add(this.cmbWifi);
-			this.Controls.Add(this.cmbUTMS);
+			this.Controls.Add(this.cmbUMTS);
 			this.Controls.Add(this.cmbEDGE);
 			this.Controls.Add(this.cmbGSM);
 			this.Controls.Add(this.lblWifi);
-			this.Controls.Add(this.lblUTMS);
+			this.Controls.Add(this.lblUMTS);
 			this.Controls.Add(this.lblEDGE);
 			this.Controls.Add(this.lblGSM);
 			this.Controls.Add(this.lblSelectNetwork);
@@ -318,7 +318,7 @@ namespace CyreZo
 
 			fillGSM();
 			fillEDGE();
-			fillUTMS();
+			fillUMTS();
 			fillWifi();
 		}
 
@@ -382,7 +382,7 @@ namespace CyreZo
 			}
 		}
 
-		private void fillUTMS()
+		private void fillUMTS()
 		{
 			try
 			{
@@ -390,7 +390,7 @@ namespace CyreZo
                 ListItem item;
 				//Adding "Manually"
 				item = new ListItem(local.getString(CfgAstt.CfgManually), "", 0);
-				cmbUTMS.Items.Add(item);
+				cmbUMTS.Items.Add(item);
 
                 int index=1;
 				ProfileInfo[] profiles = ProfileHandler.Instance.GetProfiles( NetworkType.UMTS);
@@ -398,11 +398,11 @@ namespace CyreZo
                     foreach(ProfileInfo profile in profiles)
 				{
 					item = new ListItem(profile.Name, profile.Path, index);
-					cmbUTMS.Items.Add(item);
+					cmbUMTS.Items.Add(item);
 					index++;
     			}
 
-				cmbUTMS.SelectedIndex = 0;
+				cmbUMTS.SelectedIndex = 0;
 			}
 			catch(Exception ex)
 			{
@@ -500,9 +500,9 @@ namespace CyreZo
 					profileHandler.SetDefaultProfile(NetworkType.EDGE, 
 						((ListItem)cmbEDGE.SelectedItem).m_strValue);
 
-				if(cmbUTMS.SelectedIndex>=0)
+				if(cmbUMTS.SelectedIndex>=0)
 					profileHandler.SetDefaultProfile(NetworkType.UMTS, 
-						((ListItem)cmbUTMS.SelectedItem).m_strValue);
+						((ListItem)cmbUMTS.SelectedItem).m_strValue);
 
 				if(cmbWifi.SelectedIndex>=0)
 					profileHandler.SetDefaultProfile(NetworkType.WIFI, 

@@ -596,7 +596,7 @@ namespace CyreZo
                     std.SetApplication(ExternalApplications.MailClient, txtEmailURL.Text);
 
                 if (radbtnMsgDefault.Checked)
-                    std.SetApplication(ExternalApplications.MessagingClient, GetDefaultMessanger());
+                    std.SetApplication(ExternalApplications.MessagingClient, GetDefaultMessenger());
                 if (radbtnMsgExt.Checked)
                     std.SetApplication(ExternalApplications.MessagingClient, lblMsgExt.Tag.ToString());
 
@@ -828,7 +828,7 @@ namespace CyreZo
                 return (sRetVal);
             }
         }
-        private string GetDefaultMessanger()
+        private string GetDefaultMessenger()
         {
             //We will default to an empty return string
             string sRetVal = "";
