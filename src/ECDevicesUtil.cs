@@ -215,7 +215,7 @@ namespace CyreZo
             AdapterName = MarshalPtr.getASCIIString(ptrSource, 8, 256);
             Description = MarshalPtr.getASCIIString(ptrSource, 268, 128);
             AddressLength = MarshalPtr.getUInt(ptrSource, 400);
-            Address = MarshalPtr.getByteArray(ptrSource, 404, 8);
+            Address = MarshalPtr.getByteArray(ptrSource, 404, ECWin32Lib.MAXLEN_PHYSADDR);
             Index = MarshalPtr.getUInt(ptrSource, 412);
             Type = MarshalPtr.getUInt(ptrSource, 416);
             DhcpEnabled = MarshalPtr.getUInt(ptrSource, 420);
