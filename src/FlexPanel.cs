@@ -3,14 +3,10 @@ using System.Windows.Forms;
 
 namespace CyreZo
 {
-    /// <summary>
-    /// Rectangle and Rectangular name the same shape.
-    /// </summary>
     public enum FlexPanelShape
     {
         Box,
-        Rectangle,
-        Rectangular = Rectangle
+        Rectangle
     }
 
     /// <summary>

@@ -144,7 +144,7 @@ namespace CyreZo
             this.pnlTop.DrawImage = null;
             this.pnlTop.Location = new System.Drawing.Point(0, 0);
             this.pnlTop.Name = "pnlTop";
-            this.pnlTop.PanelShape = CyreZo.FlexPanelShape.Rectangular;
+            this.pnlTop.PanelShape = CyreZo.FlexPanelShape.Rectangle;
             this.pnlTop.Size = new System.Drawing.Size(475, 64);
             this.pnlTop.TabIndex = 20;
             //
